@@ -11,11 +11,7 @@ using ElvoVel.Communications.DeviceCommands;
 using ElvoVel.Communications.DeviceCommands.Commands;
 using ElvoVel.Communications.DTOs;
 using ElvoVel.Communications.Exceptions;
-using ElvoVel.CryptoHelpers;
 using ElvoVel.Helpers;
-using ElvoVel.PidFileHandlers;
-using ElvoVel.ScriptFileHandlers;
-using ElvoVel.Services;
 using Windows.Devices.Enumeration;
 
 namespace ElvoVel
@@ -236,14 +232,14 @@ namespace ElvoVel
             // Get error message
             var errDescriptionTemp = Enum.IsDefined(typeof(ConfigHelper.ErrorCodesEnum), errorCode)
                 ? (ConfigHelper.ErrorCodesEnum)errorCode
-                : ConfigHelper.ErrorCodesEnum.Unknown_error;
+                : ConfigHelper.ErrorCodesEnum.UNKNOWN_ERROR;
             var errDescription = $"{errDescriptionTemp}";
 
             var code = (ConfigHelper.ErrorCodesEnum)errorCode;
             // A value is only shown for these two codes. Every other code blanks both the raw and
             // scaled columns.
-            if (code == ConfigHelper.ErrorCodesEnum.Param_ok || code ==
-                ConfigHelper.ErrorCodesEnum.Param_simple_profile_limited)
+            if (code == ConfigHelper.ErrorCodesEnum.OK || code ==
+                ConfigHelper.ErrorCodesEnum.TIME_OUT_OK)
             {
                 var val = unScaledValue * scalingFactor;
 

@@ -388,7 +388,7 @@ namespace ElvoVel
                 txtOutput.Clear();
                 DisableControls(this);
 
-                await reportConfigFileToVELDABEX();
+                await reportConfigFileToMECH5();
 
                 log("Complete", false);
             }

@@ -3,18 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using ElvoVel.Comm;
-using ElvoVel.Comm.Packets;
-using ElvoVel.Comm.LowPower;
-using ElvoVel.Comm.Transfer;
-using ElvoVel.Comm.Nvm;
-using ElvoVel.Comm.T31;
-using ElvoVel.Comm.PID;
-using ElvoVel.Comm.Firmware;
-using ElvoVel.Modules;
 using System.Threading;
 using System.IO;
-using ElvoVel.Comm.Remote;
 using System.Drawing;
 using System.Drawing.Printing;
 using Newtonsoft.Json;
@@ -924,7 +914,7 @@ namespace ElvoVel
             this.btnReadVIN.TabIndex = 7;
             this.btnReadVIN.Text = "&Read VIN";
             this.btnReadVIN.UseVisualStyleBackColor = true;
-            this.btnReadVIN.Click += new System.EventHandler(this.btnReadVIN_Click);
+            this.btnReadVIN.Click += new System.EventHandler(this.readVin_Click);
             // 
             // flowLayoutPanel1
             // 
@@ -1370,7 +1360,7 @@ namespace ElvoVel
             this.cmdActivateNfxMode.TabIndex = 6;
             this.cmdActivateNfxMode.Text = "Activate NFX Mode";
             this.cmdActivateNfxMode.UseVisualStyleBackColor = true;
-            this.cmdActivateNfxMode.Click += new System.EventHandler(this.cmdActivateNfxMode_Click);
+            this.cmdActivateNfxMode.Click += new System.EventHandler(this.initNFX_Click);
             // 
             // btnReportConfigFile
             // 

@@ -2,22 +2,17 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using ElvoVel.Communications.Managers;
-using ElvoVel.Communications.DataPickers;
-using ElvoVel.Communications.BleSerialPort;
 using ElvoVel.Communications;
 using ElvoVel.CloudHandlers;
 using ElvoVel.Communications.DTOs;
 using ElvoVel.Properties;
 using ElvoVel.Communications.Helpers;
 using ElvoVel.Helpers;
-using ElvoVelLib.Helpers;
 using ElvoVel.Communications.DeviceCommands;
-using ElvoVelLib.Communications;
-using System.Json;
 
 using System.Runtime.Serialization.Json;
 using ElvoVel.Communications.DataRetrievers;
+using Commands = ElvoVel.Communications.DeviceCommands.Commands;
 
 namespace ElvoVel
 {
@@ -65,13 +60,13 @@ namespace ElvoVel
                     //Update Ignition message if needed
                     switch (nakCode)
                     {
-                        case Commands.NAKCodes.BusTimeoutAndNoIgnition:
+                        case Commands.NAKCodes.NAK_IGNITION_OFF:
                             lblStatus_Ignition.Text = "OFF";
                             break;
-                        case Commands.NAKCodes.VINReadErrorIgnitionOn:
+                        case Commands.NAKCodes.NAK_VIN_READ_VIN_NOT_PRESENT_OR_INVALID:
                             lblStatus_Ignition.Text = "UNDETERMINED";
                             break;
-                        case Commands.NAKCodes.BusTimeout:
+                        case Commands.NAKCodes.NAK_GENERAL_TIMEOUT:
                             lblStatus_Ignition.Text = "UNDETERMINED";
                             break;
                     }

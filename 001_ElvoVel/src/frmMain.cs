@@ -15,6 +15,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Windows.Devices.Enumeration;
+using Commands = ElvoVel.Communications.DeviceCommands.Commands;
 
 namespace ElvoVel
 {
@@ -37,7 +38,7 @@ namespace ElvoVel
                     _readWriteTimeoutMs,
                     _showResponseCodes,
                     () => getConnectionString(),
-                    log: (message) => { OnLog?.Invoke(message, false); }, radHex.Checked);
+                    loggerAction: (message) => { OnLog?.Invoke(message, false); }, radHex.Checked);
             }
         }
 
@@ -553,7 +554,7 @@ namespace ElvoVel
             btnTransferFile.Enabled = false;
 
             var commands = new List<byte>();
-            commands.Add(Convert.ToByte(Commands.NC1701Commands.GetDeviceAuthenticationKey));
+            commands.Add(Convert.ToByte(Commands.NC1701Commands.RetrieveConfigFileAuthenticationKey));
 
             var vehicleConfigValues = await getVehicleConfigValues();
             var authenticationKey = "";

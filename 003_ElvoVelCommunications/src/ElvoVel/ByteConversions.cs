@@ -63,7 +63,7 @@ namespace ElvoVel
     /// </summary>
     /// <param name="src"></param>
     /// <param name="returnAsHex"></param>
-    public static string ToAggregate(this IEnumerable<byte> src, bool returnAsHex) => returnAsHex ? aggregateHex(src) : aggregate(src);
+    public static string ToAggregate(this IEnumerable<byte> src, bool returnAsHex = false) => returnAsHex ? aggregateHex(src) : aggregate(src);
 
     private static string aggregateHex(IEnumerable<byte> src) => aggregate(src.Select(x => x.ToHex()).ToArray());
     /// <summary>

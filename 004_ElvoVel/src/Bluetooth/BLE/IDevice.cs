@@ -59,6 +59,10 @@ namespace ElvoVel.Bluetooth.BLE
         void DiscoverCharacteristics();
     }
 
+    public interface ICharacteristic
+    {
+    }
+
     public interface IDescriptor
     {
         Guid ID { get; }

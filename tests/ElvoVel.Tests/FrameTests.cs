@@ -1,0 +1,15 @@
+using ElvoVel.Communications;
+using Xunit;
+
+namespace ElvoVel.Tests
+{
+    public class FrameTests
+    {
+        [Fact]
+        public void Crc16()
+        {
+            var bytes = new byte[] { 0x80, 0x01, 0x18 };
+            Assert.NotEqual(0, bytes.CalcCRC16(0, 3));
+        }
+    }
+}
