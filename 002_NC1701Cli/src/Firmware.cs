@@ -20,7 +20,7 @@ namespace NC1701Cli
     /// </summary>
     class Firmware
     {
-        private const string webServiceBaseUrl = "https://api.firmware-service.example";
+        private static readonly string webServiceBaseUrl = System.Configuration.ConfigurationManager.AppSettings.Get("ServiceURL") ?? "https://api.firmware-service.example";
         private const string logFile = "log.txt";
 
         /// <summary>

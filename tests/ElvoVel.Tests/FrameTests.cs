@@ -9,7 +9,7 @@ namespace ElvoVel.Tests
         public void Crc16()
         {
             var bytes = new byte[] { 0x80, 0x01, 0x18 };
-            Assert.NotEqual(0, bytes.CalcCRC16(0, 3));
+            Assert.Equal(0x314F, bytes.CalcCRC16(0, 3));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Configuration;
 using System.Deployment.Application;
 
 namespace ElvoVel.Helpers
@@ -36,13 +37,14 @@ namespace ElvoVel.Helpers
         };
 
         /// <summary>
-        /// Returns the base address used by every cloud handler; the result is the same whether or
-        /// not the application is network deployed.
+        /// Returns the base address used by every cloud handler, the appSettings ServiceURL when the
+        /// config file sets it; the result is the same whether or not the application is network
+        /// deployed.
         /// </summary>
         public static string GetURL()
         {
             _ = ApplicationDeployment.IsNetworkDeployed;
-            return "https://api.telematics-cloud.example";
+            return ConfigurationManager.AppSettings.Get("ServiceURL") ?? "https://api.telematics-cloud.example";
         }
     }
 }

@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ElvoVel.Tests
+{
+    /// <summary>
+    /// Starts the stand-ins the tests talk to, once per run, unless they already run: the cloud
+    /// stand-in on 127.0.0.1:8765 (the ServiceURL of the config files) and the ZENTAZO unit
+    /// stand-in behind ./COM6 in the tests' working directory.
+    /// </summary>
+    public static class StandIns
+    {
+        public const string CustomerId = "1";
+        public const string ApiKey = "ZTZ-TEST-KEY-0001";
+        public const string Port = "COM6";
+        public static readonly string Root = findRoot();
+        static readonly object _lock = new object();
+        static bool _started;
+
+        public static void Start()
+        {
+            lock (_lock)
+            {
+                if (_started) return;
+                _started = true;
+                if (!isListening(8765))
+                {
+                    keep(run("python3", Path.Combine(Root, "stubs", "cloud", "cloud.py")));
+                    waitFor(() => isListening(8765));
+                }
+                if (!File.Exists(Port))
+                {
+                    keep(run("sh", Path.Combine(Root, "stubs", "device", "start.sh")));
+                    waitFor(() => File.Exists(Port));
+                }
+            }
+        }
+
+        public static Process run(string file, string arguments, string workingDirectory = null) =>
+            Process.Start(new ProcessStartInfo(file, arguments)
+            {
+                UseShellExecute = false,
+                WorkingDirectory = workingDirectory ?? Environment.CurrentDirectory,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+
+        static void keep(Process process) => AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { process.Kill(); } catch (Exception) { } };
+
+        static void waitFor(Func<bool> ready)
+        {
+            for (int i = 0; i < 100 && !ready(); i++) Thread.Sleep(100);
+        }
+
+        static bool isListening(int port)
+        {
+            try
+            {
+                using (var client = new TcpClient()) { client.Connect("127.0.0.1", port); return true; }
+            }
+            catch (SocketException) { return false; }
+        }
+
+        static string findRoot()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "ElvoVel.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+    }
+}
