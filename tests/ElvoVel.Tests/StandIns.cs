@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using Xunit;
@@ -34,24 +35,46 @@ namespace ElvoVel.Tests
                     keep(run("python3", Path.Combine(Root, "stubs", "cloud", "cloud.py")));
                     waitFor(() => isListening(8765));
                 }
-                if (!File.Exists(Port))
+                if (!exists(Port))
                 {
                     keep(run("sh", Path.Combine(Root, "stubs", "device", "start.sh")));
-                    waitFor(() => File.Exists(Port));
+                    waitFor(() => exists(Port));
                 }
             }
         }
 
-        public static Process run(string file, string arguments, string workingDirectory = null) =>
-            Process.Start(new ProcessStartInfo(file, arguments)
+        static Process run(string file, string arguments) =>
+            Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false });
+
+        /// <summary>Stops the stand-in with TERM when the tests end, so start.sh stops its unit too.</summary>
+        static void keep(Process process)
+        {
+            EventHandler stop = (s, e) => { try { run("kill", process.Id.ToString()).WaitForExit(); } catch (Exception) { } };
+            AppDomain.CurrentDomain.ProcessExit += stop;
+            AppDomain.CurrentDomain.DomainUnload += stop;
+        }
+
+        /// <summary>Bytes made by the rules the stand-ins share (stubs/zentazo_rules.py), e.g. "auth_key('A1', '1', 'K')".</summary>
+        public static byte[] Rules(string expression)
+        {
+            var python = Process.Start(new ProcessStartInfo("python3", $"-B -c \"import sys, base64; sys.path.insert(0, 'stubs'); from zentazo_rules import *; print(({expression}).hex())\"")
             {
                 UseShellExecute = false,
-                WorkingDirectory = workingDirectory ?? Environment.CurrentDirectory,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
+                WorkingDirectory = Root,
+                RedirectStandardOutput = true
             });
+            var hex = python.StandardOutput.ReadToEnd().Trim();
+            python.WaitForExit();
+            return Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(2 * i, 2), 16)).ToArray();
+        }
 
-        static void keep(Process process) => AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { process.Kill(); } catch (Exception) { } };
+        /// <summary>True when the path exists; false for a link whose target is gone.</summary>
+        static bool exists(string path)
+        {
+            var test = run("test", "-e " + path);
+            test.WaitForExit();
+            return test.ExitCode == 0;
+        }
 
         static void waitFor(Func<bool> ready)
         {

@@ -118,7 +118,9 @@ namespace ElvoVel.Communications
         public int ReceivedBytesThreshold
         {
             get => _comPort.ReceivedBytesThreshold;
-            set => _comPort.ReceivedBytesThreshold = value;
+            // Mono's SerialPort has no setter for it (NotImplementedException); nothing here uses
+            // the DataReceived event it tunes, since replies are polled through BytesToRead.
+            set { try { _comPort.ReceivedBytesThreshold = value; } catch (NotImplementedException) { } }
         }
 
         //
