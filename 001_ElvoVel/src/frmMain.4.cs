@@ -1014,7 +1014,7 @@ namespace ElvoVel
                     // KeyValuePair<byte, string>. btnReadObd2Pids_Click casts SelectedItem back to
                     // that type.
                     cbOBD2Pids.DataSource = new BindingSource(dictDataSource, null);
-                    cbOBD2Pids.DisplayMember = "Text";
+                    cbOBD2Pids.DisplayMember = "Value";
                     cbOBD2Pids.ValueMember = "Value";
                     cbOBD2Pids.Enabled = true;
                     btnReadObd2Pids.Enabled = true;
