@@ -709,8 +709,9 @@ namespace ElvoVel
                         resetScriptsPage();
                         break;
 
-                    // A failed intrusive run lets the same script be executed again without
-                    // requesting a new one.
+                    // A follow-up script (status 2, now in _script) or a failed intrusive run
+                    // lets the script be executed without requesting a new one.
+                    case 2:
                     case (int)Helpers.ENScript.Results.FailedIntrusive:
                         if (scriptType == 1)
                         {
