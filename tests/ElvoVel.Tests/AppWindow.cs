@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -7,31 +8,42 @@ using System.Windows.Forms;
 namespace ElvoVel.Tests
 {
     /// <summary>
-    /// Runs frmMain as Program.Main does, on its own STA thread with its message loop, and lets a
-    /// test reach its controls, click them and answer its message boxes.
+    /// Runs frmMain as Program.Main does, on an STA thread with its message loop, and lets a
+    /// test reach its controls, click them and answer its message boxes. All windows of a run use
+    /// one thread, one after another: Mono posts every window's async continuations to the thread
+    /// that first ran one, so that thread must live as long as the run.
     /// </summary>
     public sealed class AppWindow : IDisposable
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+        static readonly BlockingCollection<Action> _windows = new BlockingCollection<Action>();
+        static readonly Thread _thread = startThread();
         public frmMain Form;
-        readonly Thread _thread;
+        readonly ManualResetEventSlim _closed = new ManualResetEventSlim();
 
         public AppWindow(bool waitForShown = true)
         {
             var shown = new ManualResetEventSlim();
             var loaded = new ManualResetEventSlim();
-            _thread = new Thread(() =>
+            _windows.Add(() =>
             {
                 Form = new frmMain();
                 Form.Load += (s, e) => loaded.Set();
                 Form.Shown += (s, e) => shown.Set();
                 Application.Run(Form);
+                _closed.Set();
             });
-            _thread.SetApartmentState(ApartmentState.STA);
-            _thread.IsBackground = true;
-            _thread.Start();
             loaded.Wait(30000);
             if (waitForShown) shown.Wait(30000);
+        }
+
+        static Thread startThread()
+        {
+            var thread = new Thread(() => { foreach (var window in _windows.GetConsumingEnumerable()) window(); });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            return thread;
         }
 
         /// <summary>Sets the app's saved settings (Properties.Settings.Default) and saves them.</summary>
@@ -89,7 +101,7 @@ namespace ElvoVel.Tests
         public void Dispose()
         {
             try { OnUI(() => Form.Close()); } catch (Exception) { }
-            _thread.Join(5000);
+            _closed.Wait(5000);
         }
     }
 }
