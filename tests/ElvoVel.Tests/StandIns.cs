@@ -35,11 +35,10 @@ namespace ElvoVel.Tests
                     keep(run("python3", Path.Combine(Root, "stubs", "cloud", "cloud.py")));
                     waitFor(() => isListening(8765));
                 }
-                if (!exists(Port))
-                {
-                    keep(run("sh", Path.Combine(Root, "stubs", "device", "start.sh")));
-                    waitFor(() => exists(Port));
-                }
+                // A unit of this run's own: a ./COM6 left by an earlier run may lead to another's.
+                File.Delete(Port);
+                keep(run("sh", Path.Combine(Root, "stubs", "device", "start.sh")));
+                waitFor(() => File.Exists(Port));
             }
         }
 
@@ -66,14 +65,6 @@ namespace ElvoVel.Tests
             var hex = python.StandardOutput.ReadToEnd().Trim();
             python.WaitForExit();
             return Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(2 * i, 2), 16)).ToArray();
-        }
-
-        /// <summary>True when the path exists; false for a link whose target is gone.</summary>
-        static bool exists(string path)
-        {
-            var test = run("test", "-e " + path);
-            test.WaitForExit();
-            return test.ExitCode == 0;
         }
 
         static void waitFor(Func<bool> ready)
