@@ -689,7 +689,7 @@ namespace ElvoVel
                     if (response.IsSuccess)
                     {
                         log(string.Format("Device Configuration File Reset to Default{0}{1}", Environment.NewLine, Environment.NewLine), false);
-                        new ListView.ListViewItemCollection(lvPidReadings).Clear();
+                        lvPidReadings.Items.Clear();
                     }	
                 }
                 catch (Exception ex)

@@ -794,9 +794,9 @@ namespace ElvoVel
                 var result = await deviceCommander.PerformCommand(new byte[] { 0x41, 0x01 }, C_READTIMEOUTMS, "", 0xC1);
                 if (result.IsSuccess)
                 {
-                    // The collection wraps the list view's own items, so Clear and Add act
-                    // directly on lvPidReadings.
-                    var lvItems = new ListView.ListViewItemCollection(lvPidReadings);
+                    // The list view's own items, so Clear and Add act directly on lvPidReadings
+                    // (under Mono a new ListViewItemCollection(lvPidReadings) is a separate list).
+                    var lvItems = lvPidReadings.Items;
                     lvItems.Clear();
 
                     // Each record in the reply is 4 bytes, starting at offset 2: a 2-byte
