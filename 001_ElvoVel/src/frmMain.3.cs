@@ -936,7 +936,7 @@ namespace ElvoVel
                                                     0x00);
                 if (response.IsSuccess)
                 {
-                    new ListView.ListViewItemCollection(lvPidReadings).Clear();
+                    lvPidReadings.Items.Clear();
                 }
             }
             catch (Exception ex)
