@@ -126,7 +126,7 @@ namespace ElvoVel.Tests
                     Assert.Contains(line, output);
                 Assert.Equal("Z17010042", app.Text("txtSerialNumber"));
                 Assert.Equal("FW Version: 1.7", app.Text("lblDeviceFirmware"));
-                Assert.Equal("tabPage1", app.OnUI(() => app.Get<TabControl>("tabContainer").SelectedTab.Name));
+                app.WaitUntil(() => app.Get<TabControl>("tabContainer").SelectedTab.Name == "tabPage1");
 
                 app.Click("btnDisconnect");
                 app.WaitFor("txtOutput", "Closed COM/BLE port: COM6");
