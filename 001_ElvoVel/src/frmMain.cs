@@ -794,8 +794,7 @@ namespace ElvoVel
                 var result = await deviceCommander.PerformCommand(new byte[] { 0x41, 0x01 }, C_READTIMEOUTMS, "", 0xC1);
                 if (result.IsSuccess)
                 {
-                    // The list view's own items, so Clear and Add act directly on lvPidReadings
-                    // (under Mono a new ListViewItemCollection(lvPidReadings) is a separate list).
+                    // The list view's own items, so Clear and Add act directly on lvPidReadings.
                     var lvItems = lvPidReadings.Items;
                     lvItems.Clear();
 

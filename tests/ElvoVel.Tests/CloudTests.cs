@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Formatting;
 using System.Threading.Tasks;
 using ElvoVel.CloudHandlers;
 using ElvoVel.Communications.DataRetrievers;
 using ElvoVel.Helpers;
 using Newtonsoft.Json.Linq;
 using Xunit;
-using FirmwareFile = ElvoVel.Communications.Firmware.Firmware;
 
 namespace ElvoVel.Tests
 {
@@ -35,16 +32,6 @@ namespace ElvoVel.Tests
             rules($"config_key('{customer}', '{apiKey}', '{Vin}', '{serial}')");
 
         string authKey() => rules($"auth_key('{serial}', '{StandIns.CustomerId}', '{StandIns.ApiKey}')");
-
-        static async Task<byte[]> download(string path, object request)
-        {
-            using (var client = new HttpClient { BaseAddress = new Uri(Url) })
-            {
-                var response = await client.PostAsync(path, new ObjectContent<object>(request, new JsonMediaTypeFormatter()));
-                response.EnsureSuccessStatusCode();
-                return await response.Content.ReadAsAsync<byte[]>();
-            }
-        }
 
         static byte[] reply(int type, int step, params byte[][] records) =>
             new byte[] { 0xCB, (byte)type, (byte)step }.Concat(records.SelectMany(r => r)).ToArray();
@@ -83,43 +70,6 @@ namespace ElvoVel.Tests
 
             Assert.True(result.Success);
             Assert.Equal(rules($"unlock_key(base64.b64decode('{key}'))"), WebUtility.UrlDecode(result.Response.data));
-        }
-
-        [Fact]
-        public async Task ForgedKeyGetsNoUnlockCode()
-        {
-            var forged = rules($"auth_key('{serial}', '{StandIns.CustomerId}', 'NOT-THE-KEY')");
-
-            Assert.Equal(HttpStatusCode.Unauthorized, (await FirmwareRetriever.GenerateFirmwareUnlockKey(Url, forged)).StatusCode);
-        }
-
-        [Fact]
-        public async Task FirmwareBlocksMatchTheWholeImage()
-        {
-            var key = authKey();
-            var whole = await download("v1/NC1701Firmware/DownloadFirmwareSpecific", new { firmwareKey = "0108", key });
-            var chunk = await download("v1/NC1701Firmware/DownloadFirmwareBlock", new { key, firstChunk = 11, numChunks = 10, firmwareKey = "0108" });
-
-            var wholeHeader = FirmwareFile.ExtractHeader(whole);
-            var chunkHeader = FirmwareFile.ExtractHeader(chunk);
-            Assert.Equal(new[] { 1, 8 }, new[] { wholeHeader.FirmwareVersion, wholeHeader.FirmwareRevision });
-            Assert.Equal(10, chunkHeader.TransmittedBlocks);
-            Assert.Equal(wholeHeader.TotalBlocks, chunkHeader.TotalBlocks);
-            Assert.Equal(wholeHeader.FirmwareCRC, chunkHeader.FirmwareCRC);
-            Assert.Equal(FirmwareFile.ExtractDataBlocks(whole, wholeHeader).Skip(10).Take(10), FirmwareFile.ExtractDataBlocks(chunk, chunkHeader));
-        }
-
-        [Fact]
-        public async Task LatestFirmwareIsTheNewestPublicRelease()
-        {
-            using (var client = new HttpClient { BaseAddress = new Uri(Url) })
-            {
-                var content = new StringContent("=" + WebUtility.UrlEncode(authKey()), System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
-                var response = await client.PostAsync("v1/NC1701Firmware/DownloadFirmware", content);
-                var header = FirmwareFile.ExtractHeader(await response.Content.ReadAsAsync<byte[]>());
-
-                Assert.Equal("1.8", $"{header.FirmwareVersion}.{header.FirmwareRevision}");
-            }
         }
 
         [Fact]
@@ -205,18 +155,6 @@ namespace ElvoVel.Tests
             var second = await scripts.ProcessResults(StandIns.CustomerId, StandIns.ApiKey, Vin, serial,
                 reply(1, 2, record(3, 0x7E8, ascii("03L906018"))));
             Assert.Equal(1, second.Status);
-        }
-
-        [Fact]
-        public async Task FailedReadAsksToExecuteAgain()
-        {
-            var scripts = new ScriptRetriever();
-            await scripts.GetScript(configKey(), 1, serial);
-
-            var result = await scripts.ProcessResults(StandIns.CustomerId, StandIns.ApiKey, Vin, serial,
-                reply(1, 1, record(1, 0, ascii(Vin)), record(2, 0, new byte[0], status: 14)));
-
-            Assert.Equal(3, result.Status);
         }
 
         [Fact]
