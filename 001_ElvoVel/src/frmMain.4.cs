@@ -709,9 +709,8 @@ namespace ElvoVel
                         resetScriptsPage();
                         break;
 
-                    // A follow-up script (status 2, now in _script) or a failed intrusive run
-                    // lets the script be executed without requesting a new one.
-                    case 2:
+                    // A failed intrusive run lets the same script be executed again without
+                    // requesting a new one.
                     case (int)Helpers.ENScript.Results.FailedIntrusive:
                         if (scriptType == 1)
                         {

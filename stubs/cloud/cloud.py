@@ -29,9 +29,8 @@ header + body):
   body    N x 8 bytes: parameter id LE2, max timeout in ms LE2, raw-value seed LE4 (unsigned; the
           raw value the unit reports for it, which the unit may vary a little)
   A demo file carries the parameters marked "demo" in parameters.json, a licensed file all of
-  them. A licensed file costs one credit; accounts start with none (billing: unpaid), so it is
-  refused with HTTP 200 {data: null, status: 0, message}; only POST /standin/credits
-  {CustomerId, APIKey, Credits} (a stand-in control used by tests) adds credit.
+  them. A licensed file costs one credit; the accounts have none (billing: unpaid), so it is
+  refused with HTTP 200 {data: null, status: 0, message}.
 
 VERIFICATION (POST /v1/VehicleConfigFile/Verify, Data = Base64):
   the unit's 40 09 reply is C0 09 + CRC16(header + body) (2 bytes, zentazo_rules.crc16 order) + the
@@ -50,8 +49,8 @@ SCRIPTS (GetScript -> the app runs 4B 01 + script on the unit -> ProcessScript w
           ECU; the step-2 reply (or a step-1 reply listing none) ends it with Status 1.
   DTC:    one step asking 01 + 04/FFFFFFFF; Status 1 and the decoded codes are stored per VIN.
   Status: 0 Rejected (no execution in progress, malformed reply, wrong type/step, VIN read from the
-          vehicle differs from the request's VIN), 1 Accepted, 2 follow-up script,
-          3 FailedIntrusive (a record's status is not 0; execute the same script again).
+          vehicle differs from the request's VIN), 1 Accepted, 2 a script to run next: the
+          follow-up, or FailedIntrusive (a record's status is not 0) with the same script again.
   GetLatestDTCResults answers the JSON object {"VIN", "IMEI", "Processed" (UTC ISO 8601),
   "DTCCount", "ECUs": [{"ECU": "0x7E8", "DTCCount", "DTCs": [{"Code": "P0301", "Raw": "0301"}]}]}.
 """
@@ -86,7 +85,6 @@ PARAMETERS = load("parameters.json")
 SERVICE = load("service.json")
 
 lock = threading.Lock()
-credits = {}        # customer id -> licence credits added through /standin/credits
 sent_files = {}     # (customer, serial) -> config file bytes last sent to that unit
 executions = {}     # IMEI -> script execution in progress
 dtc_results = {}    # (customer, VIN) -> last DTC results (dict)
@@ -232,16 +230,13 @@ def get_file(body, raw):
     acc, vin, serial = unit_config_key(field(body, "Key"))
     demo = bool(field(body, "IsDemo", True))
     customer = acc["CustomerId"]
+    if not demo:
+        return 200, {"message": f"Licensed config file refused: billing reports account {customer} unpaid "
+                                "(no licence credit left).", "data": None, "status": 0}
     with lock:
-        if not demo:
-            if credits.get(customer, 0) < 1:
-                return 200, {"message": f"Licensed config file refused: billing reports account {customer} unpaid "
-                                        "(no licence credit left).", "data": None, "status": 0}
-            credits[customer] -= 1
         data, count, hours = config_file(vin, serial, demo)
         sent_files[(customer, serial)] = data
-    kind = f"Demo config file ({hours} h)" if demo else "Licensed config file"
-    return 200, {"message": f"{kind} for VIN {vin}, unit {serial}: {count} parameters.",
+    return 200, {"message": f"Demo config file ({hours} h) for VIN {vin}, unit {serial}: {count} parameters.",
                  "data": base64.b64encode(data).decode(), "status": 1}
 
 
@@ -257,13 +252,6 @@ def verify(body, raw):
     if data != rules.crc16(sent) + sent[:11]:
         raise Reply(400, {"Message": f"Verification data does not match the config file sent to unit {serial}."})
     return 200, {"Message": f"Config file of unit {serial} verified."}
-
-
-def add_credits(body, raw):
-    acc = credentials(body)
-    with lock:
-        credits[acc["CustomerId"]] = credits.get(acc["CustomerId"], 0) + int(field(body, "Credits", 0))
-        return 200, {"CustomerId": acc["CustomerId"], "Credits": credits[acc["CustomerId"]]}
 
 
 def get_descriptions(body, raw):
@@ -311,11 +299,11 @@ def get_script(body, raw):
     if kind not in (1, 2):
         return 200, {"Status": 0, "Message": f"Unknown script type {kind}.", "Script": None}
     imei = field(body, "IMEI") or serial
-    with lock:
-        executions[imei] = {"customer": acc["CustomerId"], "type": kind, "step": 1}
     requests = [(1, 0), (2, 0)] if kind == 1 else [(1, 0), (4, ALL_ECUS)]
     name = "Ident" if kind == 1 else "DTC"
-    return 200, {"Status": 1, "Message": f"{name} script, step 1, for VIN {vin}.", "Script": script(kind, 1, requests)}
+    with lock:
+        executions[imei] = {"customer": acc["CustomerId"], "type": kind, "step": 1, "script": script(kind, 1, requests)}
+        return 200, {"Status": 1, "Message": f"{name} script, step 1, for VIN {vin}.", "Script": executions[imei]["script"]}
 
 
 def reset_execution(body, raw):
@@ -345,17 +333,18 @@ def process_script(body, raw):
             return end(0, f"Rejected: reply is for script {kind} step {step}, expected {run['type']} step {run['step']}.")
         failed = [r for r in records if r[2] != 0]
         if failed:
-            return 200, {"Status": 3, "Message": f"Failed intrusive: item {failed[0][0]:02X} of ECU {failed[0][1]:X} "
-                                                  f"failed with status {failed[0][2]}; execute the script again.", "Script": None}
+            return 200, {"Status": 2, "Message": f"Failed intrusive: item {failed[0][0]:02X} of ECU {failed[0][1]:X} "
+                                                  f"failed with status {failed[0][2]}; execute the script again.",
+                         "Script": run["script"]}
         read_vin = next((r[3].decode("ascii", "replace") for r in records if r[0] == 1), None)
         if read_vin is not None and read_vin.strip().upper() != vin.strip().upper():
             return end(0, f"Rejected: the vehicle reports VIN {read_vin}, not {vin}.")
         if kind == 1 and step == 1:
             ecus = [int.from_bytes(r[3][i:i + 4], "big") for r in records if r[0] == 2 for i in range(0, len(r[3]) - 3, 4)]
             if ecus:
-                run["step"] = 2
+                run["step"], run["script"] = 2, script(1, 2, [(3, e) for e in ecus])
                 return 200, {"Status": 2, "Message": f"{len(ecus)} ECUs found: follow-up script reads their part numbers.",
-                             "Script": script(1, 2, [(3, e) for e in ecus])}
+                             "Script": run["script"]}
         if kind == 1:
             parts = [f"0x{r[1]:X}={r[3].decode('ascii', 'replace')}" for r in records if r[0] == 3]
             return end(1, f"Vehicle {vin} identified; ECUs: {', '.join(parts) or 'none'}.")
@@ -392,7 +381,6 @@ ROUTES = {
     "/v1/telematicsscripts/resetexecution": reset_execution,
     "/v1/telematicsscripts/processscript": process_script,
     "/v1/telematicsscripts/getlatestdtcresults": latest_dtc_results,
-    "/standin/credits": add_credits,
 }
 
 

@@ -90,7 +90,15 @@ namespace ElvoVel.Tests
                 app.WaitFor("txtVin", Vin);
                 foreach (var button in new[] { "btnRequestScript", "btnExecuteScript", "btnProcessScriptResults" }) press(app, button);
                 app.WaitFor("txtOutput", "Status: 2");  // ECUs found: a follow-up script reads their part numbers
+                const string followUp = "Tx: 75 1 1 2 2 3 0 0 7 232 3 0 0 7 233";
                 press(app, "btnExecuteScript");
+                app.WaitFor("txtOutput", followUp);
+                until(() => app.OnUI(() => app.Get<Button>("btnProcessScriptResults").Enabled));
+                app.Get<byte[]>("_scriptResponse")[8] = 11;  // the first record failed (REPLY_TIMEOUT)
+                press(app, "btnProcessScriptResults");
+                Assert.Contains("Status: 2", app.WaitFor("txtOutput", "Failed intrusive"));
+                press(app, "btnExecuteScript");  // the same script again
+                app.WaitFor("txtOutput", followUp);
                 press(app, "btnProcessScriptResults");
                 app.WaitFor("txtOutput", "0x7E9=ZE-TCM-0042-B");
                 foreach (var button in new[] { "btnResetScriptExecution", "btnRequestDTCs", "btnExecuteDTCs", "btnProcessDTCsResults" }) press(app, button);
@@ -208,7 +216,7 @@ namespace ElvoVel.Tests
         public void BleUnitFoundByTheWatcherRunsCommandsThroughTheWindow()
         {
             Environment.SetEnvironmentVariable("ZENTAZO_BLE_DEVICE", "python3 " + Path.Combine(StandIns.Root, "stubs", "device", "zentazo.py"));
-            using (var app = window())
+            using (var app = window("ZENTAZO"))  // the user last used the BLE unit
             {
                 // The app watches for BLE units on Windows 10 only: its handler gets what the stand-in's watcher finds.
                 var watcher = DeviceInformation.CreateWatcher(BluetoothLEDevice.GetDeviceSelectorFromPairingState(false),
@@ -217,9 +225,8 @@ namespace ElvoVel.Tests
                 watcher.Added += (sender, information) => added.Invoke(app.Form, new object[] { sender, information });
                 watcher.Start();
                 var ports = app.Get<ComboBox>("cboComPorts");
-                object unit = null;
-                until(() => (unit = app.OnUI(() => ports.Items.Cast<object>().FirstOrDefault(i => i.ToString() == "ZENTAZO"))) != null);
-                app.OnUI(() => ports.SelectedItem = unit);
+                // The app selects the saved port once the watcher lists it (the list may change while read).
+                until(() => { try { return app.OnUI(() => ports.SelectedItem?.ToString() == "ZENTAZO"); } catch (InvalidOperationException) { return false; } });
 
                 var info = toolInfo(app);
                 Assert.Contains("Serial Number: Z17010042", info);
@@ -248,10 +255,10 @@ namespace ElvoVel.Tests
             }
         }
 
-        /// <summary>The window started with the test account and COM6 saved, once it has the cloud's firmware list.</summary>
-        static AppWindow window()
+        /// <summary>The window started with the test account and the port (COM6) saved, once it has the cloud's firmware list.</summary>
+        static AppWindow window(string port = null)
         {
-            AppWindow.SaveSettings(StandIns.CustomerId, StandIns.ApiKey, StandIns.Port);
+            AppWindow.SaveSettings(StandIns.CustomerId, StandIns.ApiKey, port ?? StandIns.Port);
             var app = new AppWindow();
             Func<bool> listed = () => app.OnUI(() => app.Get<ComboBox>("cboFirmwares").Items.Count) > 0;
             // The test host has no entry assembly, so the app's update check fails (message box) once

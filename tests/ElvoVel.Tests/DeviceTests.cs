@@ -83,15 +83,7 @@ namespace ElvoVel.Tests
             {
                 var device = commander(unit);
                 var before = await unit.GetToolInfo(StandIns.Port);
-                var authenticationKey = await device.RequestFirmwareServiceAuthenticationKeyFromZENTAZO(StandIns.CustomerId, StandIns.ApiKey);
-                var unlock = await FirmwareRetriever.GenerateFirmwareUnlockKey(ConfigHelper.GetURL(), Convert.ToBase64String(authenticationKey));
-                Assert.True(unlock.Success, unlock.UserErrorMessage);
-                var image = StandIns.Rules("firmware_image(1, 8, 6)");
-                var header = FirmwareFile.ExtractHeader(image);
-
-                Assert.True((await device.OpenProgramming(Convert.FromBase64String(WebUtility.UrlDecode(unlock.Response.data)))).Success);
-                await device.FlashBlocks(FirmwareFile.ExtractDataBlocks(image, header));
-                Assert.True((await device.CloseProgramming(header)).Success);
+                Assert.True((await flash(device, StandIns.Rules("firmware_image(1, 8, 6)"))).Success);
                 try
                 {
                     Assert.True((await device.SwapPartition(before.ActivePartition)).Success);
@@ -104,6 +96,19 @@ namespace ElvoVel.Tests
                     var now = await unit.GetToolInfo(StandIns.Port);
                     if (now.ActivePartition != before.ActivePartition) await device.SwapPartition(now.ActivePartition);
                 }
+            }
+        }
+
+        [Fact]
+        public async Task ImageChangedAfterItWasMadeFailsAtTheClose()
+        {
+            using (var unit = serialUnit())
+            {
+                var image = StandIns.Rules("firmware_image(1, 9, 6)");
+                image[image.Length - 1] ^= 1;
+                var close = await flash(commander(unit), image);
+                Assert.False(close.Success);
+                Assert.Equal("Could not close programming", close.ErrorMessage);
             }
         }
 
@@ -143,6 +148,19 @@ namespace ElvoVel.Tests
         static ZENTAZO serialUnit() => new ZENTAZO(new DeviceCommunicatorClassic());
 
         static DeviceCommander commander(ZENTAZO unit) => new DeviceCommander(unit, 2000, false, () => StandIns.Port);
+
+        /// <summary>Unlocks the unit with a key from the cloud, writes the image and closes, as the firmware tab does.</summary>
+        static async Task<DeviceCommandResponse> flash(DeviceCommander device, byte[] image)
+        {
+            var authenticationKey = await device.RequestFirmwareServiceAuthenticationKeyFromZENTAZO(StandIns.CustomerId, StandIns.ApiKey);
+            var unlock = await FirmwareRetriever.GenerateFirmwareUnlockKey(ConfigHelper.GetURL(), Convert.ToBase64String(authenticationKey));
+            Assert.True(unlock.Success, unlock.UserErrorMessage);
+            var header = FirmwareFile.ExtractHeader(image);
+
+            Assert.True((await device.OpenProgramming(Convert.FromBase64String(WebUtility.UrlDecode(unlock.Response.data)))).Success);
+            await device.FlashBlocks(FirmwareFile.ExtractDataBlocks(image, header));
+            return await device.CloseProgramming(header);
+        }
 
         /// <summary>The unit as the app's BLE watcher finds it (the Windows API stand-in's DeviceWatcher).</summary>
         static async Task<DeviceInformation> discoverBleUnit()

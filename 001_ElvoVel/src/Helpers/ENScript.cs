@@ -4,12 +4,13 @@ namespace ElvoVel.Helpers
     internal class ENScript
     {
         /// <summary>
-        /// Status 2 is not a result: it carries a follow-up script.
+        /// On a failed intrusive run the service sends the same script again, to be executed
+        /// without requesting a new one.
         /// </summary>
         public enum Results
         {
             Rejected = 0,
-            FailedIntrusive = 3
+            FailedIntrusive = 2
         }
     }
 }

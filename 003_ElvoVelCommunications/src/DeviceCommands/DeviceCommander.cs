@@ -200,11 +200,14 @@ namespace ElvoVel.Communications.DeviceCommands
                 message.AddRange(header.FirmwareKey ?? Enumerable.Empty<byte>());
                 message.AddRange(header.FirmwareCRC ?? Enumerable.Empty<byte>());
 
-                // The reply is not checked, so closing reports success whenever no exception is
-                // thrown.
-                await PerformCommand(message.ToArray(), 2000);
+                var response = await PerformCommand(message.ToArray(), 2000);
 
-                return new DeviceCommandResponse(true);
+                if (response.IsSuccess)
+                {
+                    return new DeviceCommandResponse(true);
+                }
+
+                throw new Exception("Could not close programming");
             }
             catch (Exception e)
             {
