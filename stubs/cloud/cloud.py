@@ -28,9 +28,9 @@ header + body):
           [8..10] reserved, 0
   body    N x 8 bytes: parameter id LE2, max timeout in ms LE2, raw-value seed LE4 (unsigned; the
           raw value the unit reports for it, which the unit may vary a little)
-  A demo file carries the parameters marked "demo" in parameters.json, a licensed file all of
-  them. A licensed file costs one credit; the accounts have none (billing: unpaid), so it is
-  refused with HTTP 200 {data: null, status: 0, message}.
+  A demo file carries the parameters marked "demo" in parameters.json. A licensed file costs one
+  credit; the accounts have none (billing: unpaid), so it is refused with HTTP 200
+  {data: null, status: 0, message}.
 
 VERIFICATION (POST /v1/VehicleConfigFile/Verify, Data = Base64):
   the unit's 40 09 reply is C0 09 + CRC16(header + body) (2 bytes, zentazo_rules.crc16 order) + the
@@ -213,10 +213,11 @@ def download_firmware_block(body, raw):
 
 # ---- config files ----------------------------------------------------------------------------
 
-def config_file(vin, serial, demo):
-    params = [p for p in PARAMETERS if p["demo"] or not demo]
-    hours = SERVICE["DemoHours"] if demo else 255
-    header = bytes([1, 1 if demo else 0, hours, len(params)]) + hashlib.sha256(serial.encode()).digest()[:4] + bytes(3)
+def config_file(vin, serial):
+    """The demo file of the unit (licensed files are refused)."""
+    params = [p for p in PARAMETERS if p["demo"]]
+    hours = SERVICE["DemoHours"]
+    header = bytes([1, 1, hours, len(params)]) + hashlib.sha256(serial.encode()).digest()[:4] + bytes(3)
     body = b""
     for p in params:
         spread = p["rawMax"] - p["rawMin"] + 1
@@ -234,7 +235,7 @@ def get_file(body, raw):
         return 200, {"message": f"Licensed config file refused: billing reports account {customer} unpaid "
                                 "(no licence credit left).", "data": None, "status": 0}
     with lock:
-        data, count, hours = config_file(vin, serial, demo)
+        data, count, hours = config_file(vin, serial)
         sent_files[(customer, serial)] = data
     return 200, {"message": f"Demo config file ({hours} h) for VIN {vin}, unit {serial}: {count} parameters.",
                  "data": base64.b64encode(data).decode(), "status": 1}
