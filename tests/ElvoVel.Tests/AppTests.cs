@@ -90,7 +90,14 @@ namespace ElvoVel.Tests
                     Assert.Equal(new[] { "COM6" }, ports(app));
                     Process.Start("ln", "-s COM6 COM7").WaitForExit();
                     app.WaitUntil(() => ports(app).Contains("COM7"), 8000);
-                    app.OnUI(() => app.Get<ComboBox>("cboComPorts").SelectedIndex = 1);
+                    // Chosen as a user does, again if a refresh of the list was under way (the app saves no choice then).
+                    app.WaitUntil(() =>
+                    {
+                        var list = app.Get<ComboBox>("cboComPorts");
+                        try { list.SelectedItem = list.Items.Cast<object>().First(p => p.ToString() == "COM7"); }
+                        catch (InvalidOperationException) { } // the list changed while read
+                        return AppWindow.Setting("Port") == "COM7";
+                    }, 8000);
                 }
 
                 AppWindow.ReloadSettings();

@@ -72,9 +72,18 @@ namespace ElvoVel.Tests
 
         public T Get<T>(string name) => (T)typeof(frmMain).GetField(name, Any).GetValue(Form);
 
-        public T OnUI<T>(Func<T> func) => (T)Form.Invoke(func);
+        public T OnUI<T>(Func<T> func) => (T)onUI(func);
 
-        public void OnUI(Action action) => Form.Invoke(action);
+        public void OnUI(Action action) => onUI(action);
+
+        /// <summary>Runs the work on the window's thread; fails, rather than waits for ever, when that thread does not run it.</summary>
+        object onUI(Delegate work)
+        {
+            if (!Form.InvokeRequired) return work.DynamicInvoke();  // called from work already on that thread
+            var call = Form.BeginInvoke(work);
+            if (!call.AsyncWaitHandle.WaitOne(60000)) throw new TimeoutException("The window's thread did not run the call.");
+            return Form.EndInvoke(call);
+        }
 
         /// <summary>
         /// Clicks a button or radio button as the user does, without waiting for what the click

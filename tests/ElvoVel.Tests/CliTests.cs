@@ -20,9 +20,9 @@ namespace ElvoVel.Tests
             var dll = Path.Combine(StandIns.Root, "002_NC1701Cli", "bin", "Debug", "net10.0", "NC1701Cli.dll");
             using (var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}") { UseShellExecute = false, RedirectStandardOutput = true }))
             {
-                var output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
+                var output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(120000)) process.Kill();  // a run that hangs fails its test instead of the whole run
+                return output.Result;
             }
         }
 
