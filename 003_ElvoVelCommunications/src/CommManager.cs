@@ -90,7 +90,7 @@ namespace ElvoVel.Communications
 
         public void CloseLink()
         {
-            if (_deviceCommunicator.IsOpen)
+            if (IsLinkOpen)
             {
                 _deviceCommunicator.DiscardInBuffer();
                 _deviceCommunicator.DiscardOutBuffer();
@@ -161,6 +161,7 @@ namespace ElvoVel.Communications
                 catch (Exception)
                 {
                     _deviceCommunicator.Close();
+                    throw;
                 }
                 _lastBufferAction?.Invoke(received);
                 
@@ -173,7 +174,7 @@ namespace ElvoVel.Communications
 
                 if (rxStatus == 0 & received != null)
                 {
-                    if (!(received[0] == 0x80 && (received[0] & 0xF0) == 0xA0))
+                    if (received[0] == 0x80 || (received[0] & 0xF0) == 0xA0)
                     {
 
                         if (ValidateCRC(received))

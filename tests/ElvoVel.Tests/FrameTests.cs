@@ -73,6 +73,13 @@ namespace ElvoVel.Tests
         }
 
         [Fact]
+        public void BytesAsText()
+        {
+            Assert.Equal("10 255", new byte[] { 10, 255 }.ToFormattedString());
+            Assert.Equal("", ((IEnumerable<byte>)null).ToFormattedString());
+        }
+
+        [Fact]
         public async Task FramesAndReplies()
         {
             var link = new Link(tx => frame(0x98, 1, 2));

@@ -61,8 +61,8 @@ namespace ElvoVel.Communications.DeviceCommands
             }
             catch ( Exception ex ) {
 
-                // Only write and receive timeouts are handled; any other error is rethrown with
-                // the port left open.
+                // Only write and receive timeouts are handled; any other error is rethrown without
+                // closing the port here.
                 if( ex is TimeOutWritingData || ex is TimeOutReceivingData ) {
 
                     if( !ignoreTimeout ) {

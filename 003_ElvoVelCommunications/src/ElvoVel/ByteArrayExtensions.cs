@@ -62,7 +62,7 @@ namespace ElvoVel
     public static string ToFormattedString(this IEnumerable<byte> entries)
     {
       // The result of this call is not used; only the space-separated decimal string is returned.
-      var str = CommandConversion.CommandToString(entries);
+      var str = CommandConversion.CommandToString(entries ?? Enumerable.Empty<byte>());
       var sb = new StringBuilder();
 
       if (entries != null)
