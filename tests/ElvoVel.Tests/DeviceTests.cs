@@ -128,6 +128,25 @@ namespace ElvoVel.Tests
                     .RequestFirmwareServiceAuthenticationKeyFromZENTAZO(StandIns.CustomerId, longApiKey);
                 Assert.Equal(StandIns.Rules($"auth_key('{Serial}', '{StandIns.CustomerId}', '{longApiKey}')"), bleKey);
             }
+
+            // A read waiting for the reply before the request is sent gets it, across a discard of the
+            // input too; a frame written from inside a larger buffer goes out alone.
+            var device = new WindowsBLEDevice(information, false);
+            await device.OpenConnection();
+            try
+            {
+                var reply = new byte[16];
+                var read = Task.Run(() => device.Read(reply, reply.Length));
+                await Task.Delay(200);
+                device.DiscardInBuffer();
+                await device.Write(new byte[] { 0x80, 0x80, 0x01, 0x18, 0x31, 0x4F }, 1, 5);
+                Assert.True(read.Wait(5000));
+                Assert.Equal(0x98, reply[2]);
+            }
+            finally
+            {
+                device.Dispose();
+            }
         }
 
         [Fact]

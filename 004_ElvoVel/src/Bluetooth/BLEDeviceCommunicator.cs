@@ -143,9 +143,8 @@ namespace ElvoVel.Bluetooth
                     timer.Restart();
                     timedOut = false;
 
-                    // index and length from the caller are passed unchanged for every packet, not
-                    // adjusted per chunk.
-                    await _device.Write(packet, index, length);
+                    // Each packet is written whole.
+                    await _device.Write(packet, 0, packet.Length);
 
                     // A single-packet message does not wait for confirmation; only multi-packet
                     // messages pace on the event.

@@ -26,9 +26,9 @@ namespace ElvoVel.Helpers
 
         private static string aggregate<T>(IEnumerable<T> src, string separator)
         {
-            // Every item is followed by the separator and trailing whitespace is trimmed, so the
-            // default single space leaves no tail: {1,2} gives "1 2".
-            return src.Aggregate(string.Empty, (agValues, x) => $"{agValues}{x}{separator}").TrimEnd();
+            // Every item is followed by the separator and the separator's characters are trimmed
+            // from the end, so no tail is left: {1,2} gives "1 2", with "," "1,2".
+            return src.Aggregate(string.Empty, (agValues, x) => $"{agValues}{x}{separator}").TrimEnd(separator.ToCharArray());
         }
     
         public static string ToHex(this byte src, bool showFormat = false)

@@ -7,18 +7,19 @@ namespace ElvoVel.Bluetooth.BLE
 {
     /// <summary>
     /// Byte queue between the BLE receive side and Read; one static lock serializes all reads and
-    /// writes across every instance.
+    /// another all writes across every instance.
     /// </summary>
     internal class BLECommsBuffer
     {
         private static Object _padlock = new Object();
+        private static Object _writeLock = new Object();
         private BlockingCollection<byte> _buffer = new BlockingCollection<byte>();
         public int BytesToRead => _buffer.Count;
         /// <summary>
-        /// Clearing swaps in a new collection instead of emptying the old one, so bytes held by the
-        /// old one are dropped.
+        /// Clearing empties the collection in place, so a Read already waiting on it gets the bytes
+        /// that arrive afterwards.
         /// </summary>
-        public void Clear() => _buffer = new BlockingCollection<byte>();
+        public void Clear() { while (_buffer.TryTake(out _)) { } }
 
         internal int Read(byte[] buffer, int length)
         {
@@ -26,7 +27,7 @@ namespace ElvoVel.Bluetooth.BLE
             lock (_padlock)
             {
                 // Take blocks until a byte arrives, so Read waits for the full length while
-                // holding the lock, which also stalls Write.
+                // holding the read lock; Write goes on adding bytes meanwhile.
                 for (int i = 0; i < length; i++)
                 {
                     data.Add(_buffer.Take());
@@ -44,7 +45,7 @@ namespace ElvoVel.Bluetooth.BLE
 
         internal void Write(byte[] value)
         {
-            lock (_padlock)
+            lock (_writeLock)
             {
                 foreach (var val in value)
                 {

@@ -261,7 +261,7 @@ namespace ElvoVel.Bluetooth.BLE
         public async Task Write(byte[] pTxBuffer, int offset, int length)
         {
             DataWriter writer = new DataWriter();
-            writer.WriteBytes(pTxBuffer);
+            writer.WriteBytes(pTxBuffer.Skip(offset).Take(length).ToArray());
 
             // WriteWithResponse completes only after the peripheral acknowledges the write.
             var result = await _TXCharacteristic.WriteValueWithResultAsync(writer.DetachBuffer(), GattWriteOption.WriteWithResponse);
@@ -270,7 +270,7 @@ namespace ElvoVel.Bluetooth.BLE
             OnBTValueWritten?.Invoke(_device, new CharacteristicEventArgs(), result.Status == GattCommunicationStatus.Success);
         }
 
-        public async void Dispose()
+        public void Dispose()
         {
             // Handlers are dropped first so nothing is raised to subscribers during teardown.
             ServicesDiscovered = null;
@@ -279,8 +279,15 @@ namespace ElvoVel.Bluetooth.BLE
 
             if (_RXCharacteristic != null)
             {
-                // Turns notifications off on the device before the link is disposed.
-                await _RXCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue.None);
+                // Turns notifications off on the device before the link is disposed; a device
+                // already gone refuses it, and the link is disposed all the same.
+                try
+                {
+                    _RXCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue.None).GetAwaiter().GetResult();
+                }
+                catch (Exception)
+                {
+                }
             }
 
             CloseConnection();
