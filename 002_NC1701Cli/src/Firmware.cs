@@ -40,186 +40,192 @@ namespace NC1701Cli
             var deviceData = await tryConnectToDevice(comPort, 5, 1000);
             if (deviceData != null)
             {
-                nebulaWriteLine();
-                // Override forces a flash even when the device already reports the requested
-                // version.
-                if (firmwareOverride || deviceData.ToolInfo.FirmwareVersionFormatted != firmwareVersion)
+                try
                 {
-                    var firmwareRetrieve = await FirmwareRetriever.GetFirmwareVersions(webServiceBaseUrl, customerId.ToString(), apiKey);
-                    if (firmwareRetrieve.Success == true)
+                    nebulaWriteLine();
+                    // Override forces a flash even when the device already reports the requested
+                    // version.
+                    if (firmwareOverride || deviceData.ToolInfo.FirmwareVersionFormatted != firmwareVersion)
                     {
-                        // Several releases can carry the same version string. The most recently
-                        // released one wins.
-                        var requiredFirmware = firmwareRetrieve.Response.Where(f => new Version(f.Version) == firmwareVersion).OrderByDescending(f => f.DateReleased).FirstOrDefault();
-                        if (requiredFirmware != null)
+                        var firmwareRetrieve = await FirmwareRetriever.GetFirmwareVersions(webServiceBaseUrl, customerId.ToString(), apiKey);
+                        if (firmwareRetrieve.Success == true)
                         {
-                            // The port name is passed as a delegate and built from the same number
-                            // used to connect, so "6" becomes "COM6".
-                            var deviceCommander = new DeviceCommander(deviceData.Scan, 2000, false, () => $"COM{comPort}");
-                            nebulaWrite("Obtaining authentication key from device... ");
-                            var rawAuthenticationKey = await deviceCommander.RequestFirmwareServiceAuthenticationKeyFromZENTAZO(customerId.ToString(), apiKey);
-                            // An empty key array counts as failure. Nothing is sent to the cloud
-                            // in that case.
-                            if (rawAuthenticationKey.Any())
+                            // Several releases can carry the same version string. The most recently
+                            // released one wins.
+                            var requiredFirmware = firmwareRetrieve.Response.Where(f => new Version(f.Version) == firmwareVersion).OrderByDescending(f => f.DateReleased).FirstOrDefault();
+                            if (requiredFirmware != null)
                             {
-                                nebulaWriteLine("SUCCESS!");
-                                // The same Base64 device key is used twice: once to get the unlock
-                                // key and once to download the firmware.
-                                var encodedAuthenticationKey = Convert.ToBase64String(rawAuthenticationKey);
-
-                                nebulaWrite("Obtaining unlock key from cloud... ");
-                                var unlockCodeRetrieve = await FirmwareRetriever.GenerateFirmwareUnlockKey(webServiceBaseUrl, encodedAuthenticationKey);
-                                if (unlockCodeRetrieve.Success == true)
+                                // The port name is passed as a delegate and built from the same number
+                                // used to connect, so "6" becomes "COM6".
+                                var deviceCommander = new DeviceCommander(deviceData.Scan, 2000, false, () => $"COM{comPort}");
+                                nebulaWrite("Obtaining authentication key from device... ");
+                                var rawAuthenticationKey = await deviceCommander.RequestFirmwareServiceAuthenticationKeyFromZENTAZO(customerId.ToString(), apiKey);
+                                // An empty key array counts as failure. Nothing is sent to the cloud
+                                // in that case.
+                                if (rawAuthenticationKey.Any())
                                 {
                                     nebulaWriteLine("SUCCESS!");
-                                    // The cloud returns the unlock key URL-encoded Base64. It must
-                                    // be URL-decoded before Base64 decoding, because '+', '/' and
-                                    // '=' may arrive escaped.
-                                    var rawUnlockkey = Convert.FromBase64String(WebUtility.UrlDecode(unlockCodeRetrieve.Response.data));
+                                    // The same Base64 device key is used twice: once to get the unlock
+                                    // key and once to download the firmware.
+                                    var encodedAuthenticationKey = Convert.ToBase64String(rawAuthenticationKey);
 
-                                    nebulaWrite("Downloading firmware from cloud... ");
-                                    var firmwareRequest = await downloadSpecificFirmware(requiredFirmware.FirmwareKey, encodedAuthenticationKey);
-                                    if (firmwareRequest.Success == true)
+                                    nebulaWrite("Obtaining unlock key from cloud... ");
+                                    var unlockCodeRetrieve = await FirmwareRetriever.GenerateFirmwareUnlockKey(webServiceBaseUrl, encodedAuthenticationKey);
+                                    if (unlockCodeRetrieve.Success == true)
                                     {
                                         nebulaWriteLine("SUCCESS!");
-                                        nebulaWrite("Opening programming... ");
-                                        var openProgrammingResponse = await deviceCommander.OpenProgramming(rawUnlockkey);
-                                        if (openProgrammingResponse.Success == true)
+                                        // The cloud returns the unlock key URL-encoded Base64. It must
+                                        // be URL-decoded before Base64 decoding, because '+', '/' and
+                                        // '=' may arrive escaped.
+                                        var rawUnlockkey = Convert.FromBase64String(WebUtility.UrlDecode(unlockCodeRetrieve.Response.data));
+
+                                        nebulaWrite("Downloading firmware from cloud... ");
+                                        var firmwareRequest = await downloadSpecificFirmware(requiredFirmware.FirmwareKey, encodedAuthenticationKey);
+                                        if (firmwareRequest.Success == true)
                                         {
                                             nebulaWriteLine("SUCCESS!");
-                                            // The header must be read first, because block
-                                            // extraction and CloseProgramming both depend on it.
-                                            var header = ElvoVel.Communications.Firmware.Firmware.ExtractHeader(firmwareRequest.Firmware);
-                                            var dataBlocks = ElvoVel.Communications.Firmware.Firmware.ExtractDataBlocks(firmwareRequest.Firmware, header);
-                                            nebulaWriteLine();
-
-                                            nebulaWriteLine("Flashing firmware blocks...");
-                                            var progress = drawProgress(0, header.TotalBlocks);
-                                            var flashError = false;
-                                            Console.Write(progress);
-
-                                            // Block numbers are 1-based. The first block is sent
-                                            // as 1, and the progress count follows the same
-                                            // numbering.
-                                            var currentBlock = 0;
-                                            foreach (var dataBlock in dataBlocks)
+                                            nebulaWrite("Opening programming... ");
+                                            var openProgrammingResponse = await deviceCommander.OpenProgramming(rawUnlockkey);
+                                            if (openProgrammingResponse.Success == true)
                                             {
-                                                currentBlock = currentBlock + 1;
-                                                try
-                                                {
-                                                    await deviceCommander.FlashBlock(dataBlock, currentBlock);
-                                                    // Progress is redrawn only after a block is
-                                                    // acknowledged, so a failure leaves the bar at the
-                                                    // last good block.
-                                                    progress = drawProgress(currentBlock, header.TotalBlocks);
-                                                    Console.Write(progress);
-                                                }
-                                                catch (Exception ex)
-                                                {
-                                                    flashError = true;
-                                                    // The bar is written to the log only here and at the
-                                                    // success point. The in-place redraws go to the
-                                                    // console only, which stops the log filling up with
-                                                    // 30-character bars.
-                                                    nebulaWrite(progress); nebulaWriteLine();
-                                                    nebulaWriteLine("FAILED"); nebulaWriteLine();
-                                                    // The loop stops at the first failed block. Close
-                                                    // and swap are skipped, and the device is left in
-                                                    // programming mode.
-                                                    nebulaWriteLine(ex.Message ?? ""); break;
-                                                }
-                                            }
+                                                nebulaWriteLine("SUCCESS!");
+                                                // The header must be read first, because block
+                                                // extraction and CloseProgramming both depend on it.
+                                                var header = ElvoVel.Communications.Firmware.Firmware.ExtractHeader(firmwareRequest.Firmware);
+                                                var dataBlocks = ElvoVel.Communications.Firmware.Firmware.ExtractDataBlocks(firmwareRequest.Firmware, header);
+                                                nebulaWriteLine();
 
-                                            if (flashError == false)
-                                            {
-                                                nebulaWrite(progress); nebulaWriteLine();
-                                                nebulaWriteLine("SUCCESS!"); nebulaWriteLine();
+                                                nebulaWriteLine("Flashing firmware blocks...");
+                                                var progress = drawProgress(0, header.TotalBlocks);
+                                                var flashError = false;
+                                                Console.Write(progress);
 
-                                                nebulaWrite("Closing programming... ");
-                                                var closeProgrammingResponse = await deviceCommander.CloseProgramming(header);
-                                                if (closeProgrammingResponse.Success == true)
+                                                // Block numbers are 1-based. The first block is sent
+                                                // as 1, and the progress count follows the same
+                                                // numbering.
+                                                var currentBlock = 0;
+                                                foreach (var dataBlock in dataBlocks)
                                                 {
-                                                    nebulaWriteLine("SUCCESS!");
-
-                                                    nebulaWrite("Swaping partition... ");
-                                                    // The currently active partition is passed in, and
-                                                    // the device switches away from it to the one just
-                                                    // written.
-                                                    var swapPartitionResponse = await deviceCommander.SwapPartition(deviceData.ToolInfo.ActivePartition);
-                                                    if (swapPartitionResponse.Success == true)
+                                                    currentBlock = currentBlock + 1;
+                                                    try
                                                     {
-                                                        nebulaWriteLine("SUCCESS!"); nebulaWriteLine();
-                                                        // The same ZENTAZO instance is reused to read the
-                                                        // version again. Verification compares that fresh
-                                                        // reading with the released version.
-                                                        var refreshedScan = deviceData.Scan;
-                                                        var refreshedToolInfo = await refreshToolInfo(comPort, deviceData.Scan);
-                                                        deviceData = new DeviceData(refreshedScan, refreshedToolInfo);
+                                                        await deviceCommander.FlashBlock(dataBlock, currentBlock);
+                                                        // Progress is redrawn only after a block is
+                                                        // acknowledged, so a failure leaves the bar at the
+                                                        // last good block.
+                                                        progress = drawProgress(currentBlock, header.TotalBlocks);
+                                                        Console.Write(progress);
+                                                    }
+                                                    catch (Exception ex)
+                                                    {
+                                                        flashError = true;
+                                                        // The bar is written to the log only here and at the
+                                                        // success point. The in-place redraws go to the
+                                                        // console only, which stops the log filling up with
+                                                        // 30-character bars.
+                                                        nebulaWrite(progress); nebulaWriteLine();
+                                                        nebulaWriteLine("FAILED"); nebulaWriteLine();
+                                                        // The loop stops at the first failed block. Close
+                                                        // and swap are skipped, and the device is left in
+                                                        // programming mode.
+                                                        nebulaWriteLine(ex.Message ?? ""); break;
+                                                    }
+                                                }
 
-                                                        nebulaWriteLine();
-                                                        if (deviceData.ToolInfo.FirmwareVersionFormatted == new Version(requiredFirmware.Version))
+                                                if (flashError == false)
+                                                {
+                                                    nebulaWrite(progress); nebulaWriteLine();
+                                                    nebulaWriteLine("SUCCESS!"); nebulaWriteLine();
+
+                                                    nebulaWrite("Closing programming... ");
+                                                    var closeProgrammingResponse = await deviceCommander.CloseProgramming(header);
+                                                    if (closeProgrammingResponse.Success == true)
+                                                    {
+                                                        nebulaWriteLine("SUCCESS!");
+
+                                                        nebulaWrite("Swaping partition... ");
+                                                        // The currently active partition is passed in, and
+                                                        // the device switches away from it to the one just
+                                                        // written.
+                                                        var swapPartitionResponse = await deviceCommander.SwapPartition(deviceData.ToolInfo.ActivePartition);
+                                                        if (swapPartitionResponse.Success == true)
                                                         {
-                                                            nebulaWriteLine("PASS");
+                                                            nebulaWriteLine("SUCCESS!"); nebulaWriteLine();
+                                                            // The same ZENTAZO instance is reused to read the
+                                                            // version again. Verification compares that fresh
+                                                            // reading with the released version.
+                                                            var refreshedScan = deviceData.Scan;
+                                                            var refreshedToolInfo = await refreshToolInfo(comPort, deviceData.Scan);
+                                                            deviceData = new DeviceData(refreshedScan, refreshedToolInfo);
+
+                                                            nebulaWriteLine();
+                                                            if (deviceData.ToolInfo.FirmwareVersionFormatted == new Version(requiredFirmware.Version))
+                                                            {
+                                                                nebulaWriteLine("PASS");
+                                                            }
+                                                            else
+                                                            {
+                                                                nebulaWriteLine("FAIL");
+                                                            }
                                                         }
                                                         else
                                                         {
-                                                            nebulaWriteLine("FAIL");
+                                                            nebulaWriteLine("FAILED"); nebulaWriteLine();
+                                                            nebulaWriteLine(swapPartitionResponse.ErrorMessage ?? "");
                                                         }
                                                     }
                                                     else
                                                     {
                                                         nebulaWriteLine("FAILED"); nebulaWriteLine();
-                                                        nebulaWriteLine(swapPartitionResponse.ErrorMessage ?? "");
+                                                        nebulaWriteLine(closeProgrammingResponse.ErrorMessage ?? "");
                                                     }
                                                 }
-                                                else
-                                                {
-                                                    nebulaWriteLine("FAILED"); nebulaWriteLine();
-                                                    nebulaWriteLine(closeProgrammingResponse.ErrorMessage ?? "");
-                                                }
+                                            }
+                                            else
+                                            {
+                                                nebulaWriteLine("FAILED"); nebulaWriteLine();
+                                                nebulaWriteLine(openProgrammingResponse.ErrorMessage ?? "");
                                             }
                                         }
                                         else
                                         {
                                             nebulaWriteLine("FAILED"); nebulaWriteLine();
-                                            nebulaWriteLine(openProgrammingResponse.ErrorMessage ?? "");
+                                            nebulaWriteLine(firmwareRequest.ErrorMessage ?? "");
                                         }
                                     }
                                     else
                                     {
                                         nebulaWriteLine("FAILED"); nebulaWriteLine();
-                                        nebulaWriteLine(firmwareRequest.ErrorMessage ?? "");
+                                        nebulaWriteLine(unlockCodeRetrieve.UserErrorMessage ?? "");
                                     }
                                 }
                                 else
                                 {
-                                    nebulaWriteLine("FAILED"); nebulaWriteLine();
-                                    nebulaWriteLine(unlockCodeRetrieve.UserErrorMessage ?? "");
+                                    nebulaWriteLine("FAILED");
                                 }
                             }
                             else
                             {
-                                nebulaWriteLine("FAILED");
+                                nebulaWriteLine("Required firmware version not available.");
                             }
                         }
                         else
                         {
-                            nebulaWriteLine("Required firmware version not available.");
+                            nebulaWriteLine("Cannot download firmware versions.");
+                            nebulaWriteLine(firmwareRetrieve.UserErrorMessage ?? "");
                         }
                     }
                     else
                     {
-                        nebulaWriteLine("Cannot download firmware versions.");
-                        nebulaWriteLine(firmwareRetrieve.UserErrorMessage ?? "");
+                        nebulaWriteLine("Required firmware version already flashed.");
                     }
                 }
-                else
+                finally
                 {
-                    nebulaWriteLine("Required firmware version already flashed.");
+                    // Runs on every path where a connection was made, including early failures and
+                    // exceptions.
+                    deviceData?.Scan?.CloseComPort();
                 }
-
-                // Runs on every path where a connection was made, including early failures.
-                deviceData?.Scan?.CloseComPort();
             }
             else
             {

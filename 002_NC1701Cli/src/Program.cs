@@ -315,7 +315,7 @@ namespace NC1701Cli
                     if (comPort == null)
                     {
                         // A field missing from the JSON deserializes as 0. It then fails the
-                        // greater-than-zero check and is reported as unparsable.
+                        // greater-than-zero check, which is reported with the parse error.
                         if (validateCOMPort(settings.COMPort.ToString(), out id, ref errorMessage))
                         {
                             comPort = id;
@@ -361,7 +361,7 @@ namespace NC1701Cli
                     }
                     else
                     {
-                        showErrorWithHint(app, "Settings file cannot be parsed.");
+                        showErrorWithHint(app, "Settings file cannot be parsed." + Environment.NewLine + errorMessage);
                     }
                 }
             }
