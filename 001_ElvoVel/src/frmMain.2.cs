@@ -623,9 +623,9 @@ namespace ElvoVel
                         devicesGainedWhenConnected.Add(newDevice);
                         devicesLostWhenConnected.RemoveAll(d => d == args.Id);
                     }
-                    _isLoading = false;
 
                 }
+                _isLoading = false;
             }
         }
 
@@ -637,9 +637,9 @@ namespace ElvoVel
                 .ThenBy(d => d.Name)
                 .ToArray();
 
-            comBleDeviceList.Clear();
             RunOnUI(() =>
             { 
+                comBleDeviceList.Clear();
                 foreach (var item in sorted)
                     comBleDeviceList.Add(item);
             });
@@ -725,7 +725,7 @@ namespace ElvoVel
         {
             // Stopping after the first enumeration makes each scan one-shot. The Stopped handler
             // then re-enables Refresh.
-            if (deviceWatcher.Status == DeviceWatcherStatus.Started)
+            if (deviceWatcher.Status == DeviceWatcherStatus.EnumerationCompleted)
             {
                 deviceWatcher.Stop();
             }

@@ -253,6 +253,8 @@ namespace ElvoVel
                 try
                 {
                     HttpResponseMessage response = await client.PostAsync("v1/NC1701Firmware/DownloadFirmwareBlock", content);
+                    // The server's error body is logged before the status throws.
+                    if (!response.IsSuccessStatusCode) log(await response.Content.ReadAsStringAsync(), false);
                     response.EnsureSuccessStatusCode();
 
                     var bin = await response.Content.ReadAsAsync<byte[]>();
@@ -348,24 +350,31 @@ namespace ElvoVel
         /// </summary>
         private async void btnSwap_Click(object sender, EventArgs e)
         {
-            var toolInfo = await _scan.GetToolInfo(getConnectionString(), true);
-
-            log("", false);
-            log("", false);
-            log("Swapping Partition from: " + toolInfo.ActivePartition.ToString(), false);
-
-            var swapResponse = await deviceCommander.SwapPartition(toolInfo.ActivePartition);
-            if (swapResponse.Success)
+            try
             {
-                toolInfo = await _scan.GetToolInfo(getConnectionString(), true);
+                var toolInfo = await _scan.GetToolInfo(getConnectionString(), true);
 
                 log("", false);
-                log("***********", false);
-                log("Partition Swapped: " + toolInfo.ActivePartition.ToString(), false);
+                log("", false);
+                log("Swapping Partition from: " + toolInfo.ActivePartition.ToString(), false);
+
+                var swapResponse = await deviceCommander.SwapPartition(toolInfo.ActivePartition);
+                if (swapResponse.Success)
+                {
+                    toolInfo = await _scan.GetToolInfo(getConnectionString(), true);
+
+                    log("", false);
+                    log("***********", false);
+                    log("Partition Swapped: " + toolInfo.ActivePartition.ToString(), false);
+                }
+                else
+                {
+                    Msg.ShowMessage(swapResponse.ErrorMessage);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                Msg.ShowMessage(swapResponse.ErrorMessage);
+                handleException(ex);
             }
         }
 
@@ -499,7 +508,7 @@ namespace ElvoVel
                 if (response.IsSuccess)
                 {
                     //4 bytes: 1st is always 56, 2nd is status, 3rd and 4rth are the bit masking
-                    int data = response.Data[1] << 8 | response.Data[2];
+                    int data = response.Data[2] << 8 | response.Data[3];
                     txtOutput.AppendText("Availabe Buses:\r\n");
                     if ((data & 0x0002) == 0x0002) txtOutput.AppendText("\tCAN HS 6/14\r\n");
                     if ((data & 0x0004) == 0x0004) txtOutput.AppendText("\tCAN HS 3/11\r\n");

@@ -124,6 +124,7 @@ namespace ElvoVel
 
             while (_DoingT31 == true)
             {
+                wasSuccessful = false;
                 try
                 {
                     // The previous pass's device object is closed and disposed before a new one is
@@ -404,9 +405,9 @@ namespace ElvoVel
 
         private void cmdCopy_Click(object sender, EventArgs e)
         {
-            // Clipboard.SetText throws on an empty string, so copying empty output raises an
-            // exception.
-            Clipboard.SetText(txtOutput.Text);
+            // Clipboard.SetText throws on an empty string, so empty output is not copied.
+            if (!string.IsNullOrEmpty(txtOutput.Text))
+                Clipboard.SetText(txtOutput.Text);
         }
 
         private void LoadConfigFileFromBinaryFile()
@@ -585,6 +586,7 @@ namespace ElvoVel
                     return;
                 }
 
+                _script = null;
                 var authenticationKey = await retrieveBase64EncodedAuthenticationKeyFromZENTAZO();
 
                 if (!string.IsNullOrEmpty(authenticationKey))
@@ -592,8 +594,8 @@ namespace ElvoVel
                     await retrieveScriptFromService(authenticationKey, scriptType, await readDeviceSerialNumber());
                 }
 
-                // _script may still hold an earlier download if this fetch did not run, so the
-                // execute button can be enabled for that old script.
+                // _script was cleared above, so execute is enabled only for a script this fetch
+                // downloaded.
                 if (_script != null)
                 {
                     if (scriptType == 1)
@@ -614,8 +616,10 @@ namespace ElvoVel
             {
                 Msg.ShowMessage("Unable to download script due to error: " + err.Message);
             }
-
-            setScriptsCanInteract(true);
+            finally
+            {
+                setScriptsCanInteract(true);
+            }
         }
 
         private async void btnExecuteScript_Click(object sender, EventArgs e)
@@ -729,8 +733,10 @@ namespace ElvoVel
             {
                 Msg.ShowMessage("Unable to process script results due to error: " + err.Message);
             }
-
-            setScriptsCanInteract(true);
+            finally
+            {
+                setScriptsCanInteract(true);
+            }
         }
 
         private async void btnViewDTCsResults_Click(object sender, EventArgs e)
@@ -765,8 +771,10 @@ namespace ElvoVel
             {
                 Msg.ShowMessage("Unable to download last DTC results due to error: " + err.Message);
             }
-
-            setScriptsCanInteract(true);
+            finally
+            {
+                setScriptsCanInteract(true);
+            }
         }
 
         private async void btnResetScriptExecution_Click(object sender, EventArgs e)
@@ -796,8 +804,10 @@ namespace ElvoVel
             {
                 Msg.ShowMessage("Unable to reset any script execution due to error: " + err.Message);
             }
-
-            setScriptsCanInteract(true);
+            finally
+            {
+                setScriptsCanInteract(true);
+            }
         }
 
         /// <summary>

@@ -60,6 +60,7 @@ namespace Windows.Devices.Enumeration
                 {
                     Added?.Invoke(this, new DeviceInformation("BluetoothLE#BluetoothLE00:1a:7d:da:71:13-d8:80:39:f2:4a:11", "ZENTAZO"));
                 }
+                Status = DeviceWatcherStatus.EnumerationCompleted;
                 EnumerationCompleted?.Invoke(this, null);
             });
         }

@@ -256,7 +256,7 @@ class Unit:
         return None
 
     def analyze_obd_port(self, p):
-        return bytes([0xB8, OBD_BUSES >> 8, OBD_BUSES & 0xFF])
+        return bytes([0xB8, 0x00, OBD_BUSES >> 8, OBD_BUSES & 0xFF])  # status, then the bus mask
 
     def config_file(self, p):
         sub = p[1] if len(p) > 1 else None

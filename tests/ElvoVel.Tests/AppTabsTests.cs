@@ -7,8 +7,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using Windows.Devices.Bluetooth;
-using Windows.Devices.Enumeration;
 using Xunit;
 
 namespace ElvoVel.Tests
@@ -118,9 +116,20 @@ namespace ElvoVel.Tests
                 Assert.Contains($"\"VIN\": \"{Vin}\"", app.OnUI(() => Clipboard.GetText()));
                 app.OnUI(() => results.Close());
 
+                // Each step refuses an empty VIN and leaves the page usable (press waits for its button).
+                void refused(string button)
+                {
+                    press(app, button);
+                    app.WaitFor("txtOutput", "The VIN can't be empty, please enter a valid VIN");
+                }
                 app.OnUI(() => app.Get<TextBox>("txtVin").Text = "");
-                press(app, "btnRequestScript");
-                app.WaitFor("txtOutput", "The VIN can't be empty, please enter a valid VIN");
+                foreach (var button in new[] { "btnViewDTCsResults", "btnResetScriptExecution", "btnRequestScript" }) refused(button);
+                app.OnUI(() => app.Get<TextBox>("txtVin").Text = Vin);
+                foreach (var button in new[] { "btnRequestScript", "btnExecuteScript" }) press(app, button);
+                until(() => app.OnUI(() => app.Get<Button>("btnProcessScriptResults").Enabled));
+                app.OnUI(() => app.Get<TextBox>("txtVin").Text = "");
+                refused("btnProcessScriptResults");
+                until(() => app.OnUI(() => app.Get<Button>("btnResetScriptExecution").Enabled));
             }
         }
 
@@ -209,6 +218,19 @@ namespace ElvoVel.Tests
                 press(app, "btnRefreshFw");
                 until(() => app.Get<object>("_FirmwareVersions") != versions);
                 Assert.Equal(5, app.OnUI(() => app.Get<ComboBox>("cboFirmwares").Items.Count));
+
+                // The unit unplugged once its port was closed: Swap says so, and the window stays.
+                app.OnUI(() => app.Get<Communications.ZENTAZO>("_scan").CloseComPort());
+                File.Move(StandIns.Port, "COM6.away");
+                try
+                {
+                    press(app, "btnSwap");
+                    app.Answer("OK");
+                }
+                finally
+                {
+                    File.Move("COM6.away", StandIns.Port);
+                }
             }
         }
 
@@ -218,15 +240,12 @@ namespace ElvoVel.Tests
             Environment.SetEnvironmentVariable("ZENTAZO_BLE_DEVICE", "python3 " + Path.Combine(StandIns.Root, "stubs", "device", "zentazo.py"));
             using (var app = window("ZENTAZO"))  // the user last used the BLE unit
             {
-                // The app watches for BLE units on Windows 10 only: its handler gets what the stand-in's watcher finds.
-                var watcher = DeviceInformation.CreateWatcher(BluetoothLEDevice.GetDeviceSelectorFromPairingState(false),
-                    new[] { "System.Devices.Aep.IsPresent" }, DeviceInformationKind.AssociationEndpoint);
-                var added = typeof(frmMain).GetMethod("DeviceWatcher_Added", Any);
-                watcher.Added += (sender, information) => added.Invoke(app.Form, new object[] { sender, information });
-                watcher.Start();
+                // The app watches for BLE units on Windows 10 only: its watcher is bound here as it is there.
+                app.OnUI(() => typeof(frmMain).GetMethod("bindBleWatcher", Any).Invoke(app.Form, null));
                 var ports = app.Get<ComboBox>("cboComPorts");
                 // The app selects the saved port once the watcher lists it (the list may change while read).
                 until(() => { try { return app.OnUI(() => ports.SelectedItem?.ToString() == "ZENTAZO"); } catch (InvalidOperationException) { return false; } });
+                until(() => app.Text("btnRefresh") == "Refresh BLE");  // the scan ends with its first enumeration
 
                 var info = toolInfo(app);
                 Assert.Contains("Serial Number: Z17010042", info);

@@ -263,6 +263,7 @@ namespace ElvoVel.Tests
                 Assert.Equal(app.Text("txtOutput"), app.OnUI(() => Clipboard.GetText()));
                 app.Click("btnClearOutput");
                 app.WaitUntil(() => app.Text("txtOutput") == "");
+                app.OnUI(() => app.Get<Button>("cmdCopy").PerformClick());  // nothing to copy, and no error
 
                 app.Click("btnSettings");
                 Assert.Equal("Settings", app.Answer("Cancel"));
