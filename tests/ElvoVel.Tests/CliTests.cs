@@ -17,7 +17,7 @@ namespace ElvoVel.Tests
         static string cli(string arguments)
         {
             File.Delete("log.txt");
-            var dll = Path.Combine(StandIns.Root, "002_NC1701Cli", "bin", "Debug", "net10.0", "NC1701Cli.dll");
+            var dll = Path.Combine(StandIns.Root, "NC1701Cli", "bin", "Debug", "net10.0", "NC1701Cli.dll");
             using (var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}") { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 var output = process.StandardOutput.ReadToEndAsync();
