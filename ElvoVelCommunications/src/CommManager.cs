@@ -283,7 +283,7 @@ namespace ElvoVel.Communications
                 UInt16 DatoCRC;
                 byte LSB = 0;
                 int TamanoMensaje;
-                int temp1;
+                int MSB;
 
                 TamanoMensaje = (Arreglo[0] & 0x1F) * 0x100 + Arreglo[1];
 
@@ -292,11 +292,11 @@ namespace ElvoVel.Communications
                     return false;
                 }
 
-                temp1 = Arreglo[TamanoMensaje + 2];
+                MSB = Arreglo[TamanoMensaje + 2];
                 LSB = Arreglo[TamanoMensaje + 3];
                 DatoCRC = Convert.ToUInt16(ByteConversions.CalcCRC16(Arreglo, 0, TamanoMensaje + 2));
 
-                if (temp1 == ((DatoCRC >> 8) & 0xFF) && LSB == (DatoCRC & 0xFF))
+                if (MSB == ((DatoCRC >> 8) & 0xFF) && LSB == (DatoCRC & 0xFF))
                 {
                     return true;
                 }

@@ -251,18 +251,18 @@ namespace ElvoVel.Communications
 
             string sn;
             // Byte 7 is the model series character; serial bytes 8 to 11 follow it.
-            char tooltype = Convert.ToChar(pRxData[ADDR_VciModelSeries]);
+            char modelSeries = Convert.ToChar(pRxData[ADDR_VciModelSeries]);
             var serialBytes = pRxData.Skip(ADDR_VciSerial1).Take(4);
 
             // The flag passed to ToAggregate differs for series 'A' from all others; spaces are
             // removed so the serial number is one token.
-            if (tooltype == 'A')
+            if (modelSeries == 'A')
             {
-                sn = tooltype.ToString() + ByteConversions.ToAggregate(serialBytes,false).Replace(" ", "");
+                sn = modelSeries.ToString() + ByteConversions.ToAggregate(serialBytes,false).Replace(" ", "");
             }
             else
             {
-                sn = tooltype.ToString() + ByteConversions.ToAggregate(serialBytes, true).Replace(" ", "");
+                sn = modelSeries.ToString() + ByteConversions.ToAggregate(serialBytes, true).Replace(" ", "");
             }
             info.SerialNumber = sn;
         }

@@ -253,12 +253,12 @@ namespace NC1701Cli
                 {
                     // A bare integer that Version.TryParse rejects is accepted as major.0, so "2"
                     // becomes 2.0.
-                    if (int.TryParse(value, out int integerVerion))
+                    if (int.TryParse(value, out int integerVersion))
                     {
-                        if (integerVerion >= 0)
+                        if (integerVersion >= 0)
                         {
                             isValid = true;
-                            result = new Version(integerVerion, 0);
+                            result = new Version(integerVersion, 0);
                         }
                         else
                         {

@@ -40,8 +40,8 @@ namespace ElvoVel.Communications.Firmware
             // Counts TransmittedBlocks, not TotalBlocks; zero or less gives an empty list.
             for (int i = 1; i <= header.TransmittedBlocks; i++)
             {
-                System.Collections.Generic.IEnumerable<byte> dataTest = firmware.Skip(offset).Take(header.RecordBytesSize);
-                output.Add(dataTest.ToArray());
+                System.Collections.Generic.IEnumerable<byte> block = firmware.Skip(offset).Take(header.RecordBytesSize);
+                output.Add(block.ToArray());
                 offset += header.RecordBytesSize;
             }
 

@@ -234,11 +234,11 @@ namespace ElvoVel.Bluetooth.BLE
         /// </summary>
         private void _RXCharacteristic_ValueChanged(GattCharacteristic sender, GattValueChangedEventArgs args)
         {
-            byte[] __Data = args.CharacteristicValue.ToArray();
-            _rxBuffer.Write(__Data);
+            byte[] data = args.CharacteristicValue.ToArray();
+            _rxBuffer.Write(data);
 
             if (_shouldLog)
-                Console.WriteLine("Characteristic Data Received: " + __Data.ToAggregate(true, true, " "));
+                Console.WriteLine("Characteristic Data Received: " + data.ToAggregate(true, true, " "));
         }
 
         public void CloseConnection()
