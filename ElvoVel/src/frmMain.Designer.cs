@@ -404,7 +404,7 @@ namespace ElvoVel
             this.pnlOptions.Padding = new System.Windows.Forms.Padding(2);
             this.pnlOptions.Size = new System.Drawing.Size(784, 30);
             this.pnlOptions.TabIndex = 17;
-            this.pnlOptions.Paint += new System.Windows.Forms.PaintEventHandler(this.flowLayoutPanel1_Paint);
+            this.pnlOptions.Paint += new System.Windows.Forms.PaintEventHandler(this.pnlOptions_Paint);
             // 
             // pnlFirmwareFiles
             // 
@@ -464,7 +464,7 @@ namespace ElvoVel
             this.optLoadCloud.TabStop = true;
             this.optLoadCloud.Text = "Load From Cloud";
             this.optLoadCloud.UseVisualStyleBackColor = true;
-            this.optLoadCloud.CheckedChanged += new System.EventHandler(this.btnLoadCloud_CheckedChanged);
+            this.optLoadCloud.CheckedChanged += new System.EventHandler(this.optLoadCloud_CheckedChanged);
             // 
             // optLoadLocal
             // 
@@ -476,7 +476,7 @@ namespace ElvoVel
             this.optLoadLocal.TabIndex = 2;
             this.optLoadLocal.Text = "Load From Local";
             this.optLoadLocal.UseVisualStyleBackColor = true;
-            this.optLoadLocal.CheckedChanged += new System.EventHandler(this.btnLoadLocal_CheckedChanged);
+            this.optLoadLocal.CheckedChanged += new System.EventHandler(this.optLoadLocal_CheckedChanged);
             // 
             // txtFirmwareOutput
             // 
@@ -914,7 +914,7 @@ namespace ElvoVel
             this.btnReadVIN.TabIndex = 7;
             this.btnReadVIN.Text = "&Read VIN";
             this.btnReadVIN.UseVisualStyleBackColor = true;
-            this.btnReadVIN.Click += new System.EventHandler(this.readVin_Click);
+            this.btnReadVIN.Click += new System.EventHandler(this.btnReadVIN_Click);
             // 
             // flowLayoutPanel1
             // 
@@ -1360,7 +1360,7 @@ namespace ElvoVel
             this.cmdActivateNfxMode.TabIndex = 6;
             this.cmdActivateNfxMode.Text = "Activate NFX Mode";
             this.cmdActivateNfxMode.UseVisualStyleBackColor = true;
-            this.cmdActivateNfxMode.Click += new System.EventHandler(this.initNFX_Click);
+            this.cmdActivateNfxMode.Click += new System.EventHandler(this.cmdActivateNfxMode_Click);
             // 
             // btnReportConfigFile
             // 

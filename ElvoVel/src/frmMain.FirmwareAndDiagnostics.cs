@@ -77,15 +77,15 @@ namespace ElvoVel
                                 }
                                 else
                                 {
-                                    FirmwareSpecificRequest r = new FirmwareSpecificRequest();
-                                    r.firmwareKey = (string)cboFirmwares.SelectedValue;
-                                    r.key = encodedAuthenticationKey;
+                                    FirmwareSpecificRequest request = new FirmwareSpecificRequest();
+                                    request.firmwareKey = (string)cboFirmwares.SelectedValue;
+                                    request.key = encodedAuthenticationKey;
 
                                     var formatter = new JsonMediaTypeFormatter();
 
-                                    var content2 = new ObjectContent<FirmwareSpecificRequest>(r, formatter);
+                                    var content = new ObjectContent<FirmwareSpecificRequest>(request, formatter);
 
-                                    HttpResponseMessage response = await client.PostAsync("v1/NC1701Firmware/DownloadFirmwareSpecific", content2);
+                                    HttpResponseMessage response = await client.PostAsync("v1/NC1701Firmware/DownloadFirmwareSpecific", content);
                                     response.EnsureSuccessStatusCode();
 
                                     var bin = await response.Content.ReadAsAsync<byte[]>();
@@ -236,7 +236,7 @@ namespace ElvoVel
             {
                 client.BaseAddress = new Uri(ConfigHelper.GetURL());
 
-                FirmwareBlockRequest r = new FirmwareBlockRequest
+                FirmwareBlockRequest request = new FirmwareBlockRequest
                 {
                     key = key,
                     firstChunk = firstChunk,
@@ -245,11 +245,11 @@ namespace ElvoVel
 
                 if (optLatestFirmware.Checked == false)
                 {
-                    r.firmwareKey = (string)cboFirmwares.SelectedValue;
+                    request.firmwareKey = (string)cboFirmwares.SelectedValue;
                 }
 
                 var formatter = new JsonMediaTypeFormatter();
-                var content = new ObjectContent<FirmwareBlockRequest>(r, formatter);
+                var content = new ObjectContent<FirmwareBlockRequest>(request, formatter);
                 try
                 {
                     HttpResponseMessage response = await client.PostAsync("v1/NC1701Firmware/DownloadFirmwareBlock", content);
@@ -421,12 +421,12 @@ namespace ElvoVel
             });
         }
 
-        private void btnLoadLocal_CheckedChanged(object sender, EventArgs e)
+        private void optLoadLocal_CheckedChanged(object sender, EventArgs e)
         {
             toggleCheck();
         }
 
-        private void btnLoadCloud_CheckedChanged(object sender, EventArgs e)
+        private void optLoadCloud_CheckedChanged(object sender, EventArgs e)
         {
             toggleCheck();
         }
@@ -494,7 +494,7 @@ namespace ElvoVel
             optFirmware_Many.Enabled = optLoadCloud.Checked;
         }
 
-        private void flowLayoutPanel1_Paint(object sender, PaintEventArgs e)
+        private void pnlOptions_Paint(object sender, PaintEventArgs e)
         {
 
         }

@@ -705,9 +705,9 @@ namespace ElvoVel
                 var vin = txtVin.Text;
 
                 // A null result matches no case, so the buttons stay as they are.
-                var configurationType = (int?)await processResultsFromService(idCustomer, apiKey, vin, await readDeviceSerialNumber(), _scriptResponse);
+                var resultStatus = (int?)await processResultsFromService(idCustomer, apiKey, vin, await readDeviceSerialNumber(), _scriptResponse);
 
-                switch (configurationType)
+                switch (resultStatus)
                 {
                     case (int)Helpers.ENScript.Results.Rejected:
                         resetScriptsPage();
@@ -757,11 +757,11 @@ namespace ElvoVel
                 var apiKey = Settings.Default.APIKey;
                 var vin = txtVin.Text;
 
-                var xmlResults = await retrieveLastDTCResults(idCustomer, apiKey, vin, await readDeviceSerialNumber());
+                var jsonResults = await retrieveLastDTCResults(idCustomer, apiKey, vin, await readDeviceSerialNumber());
 
-                if (xmlResults != null)
+                if (jsonResults != null)
                 {
-                    using (var frm = new frmDTCResults(xmlResults))
+                    using (var frm = new frmDTCResults(jsonResults))
                     {
                         frm.ShowDialog();
                     }

@@ -25,11 +25,11 @@ namespace ElvoVel
 		private static readonly string[] BLEConfigDevicePrefixes = new string[] { "zentazo", "scan8", "rn4678", "t5", "nebula", "easydiag", "velble" };
 
 
-        private delegate void LogHandler(string message, bool incudeInFirmwareOutput = false);
+        private delegate void LogHandler(string message, bool includeInFirmwareOutput = false);
 		private delegate void UpdateReadingHandler(string id, string convertedValue, string unScaledValueString, string errDescription);
 
   
-        async private void readVin_Click(object sender, EventArgs e)
+        async private void btnReadVIN_Click(object sender, EventArgs e)
         {
             try
             {
@@ -76,8 +76,8 @@ namespace ElvoVel
             {
                 this.handleException(ex);
             }
-        } //readVin()
-        async private void initNFX_Click(object sender, EventArgs e)
+        }
+        async private void cmdActivateNfxMode_Click(object sender, EventArgs e)
         {
             DeviceCommander deviceCommander = this.deviceCommander;
             //Clear Output box

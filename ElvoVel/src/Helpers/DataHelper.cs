@@ -30,11 +30,11 @@ namespace ElvoVel.Helpers
             Dictionary<string, string> firmwareVersions = null;
 
             string idCustomer = Settings.Default.IdCustomer;
-            string idKey = Settings.Default.APIKey;
+            string apiKey = Settings.Default.APIKey;
 
             // Failure is raised as an exception carrying the service's user message, so callers
             // never see a null result from this method.
-            DataAccessResponse<List<FirmwareListItem>> daResponse = await FirmwareRetriever.GetFirmwareVersions(ConfigHelper.GetURL(), idCustomer, idKey);
+            DataAccessResponse<List<FirmwareListItem>> daResponse = await FirmwareRetriever.GetFirmwareVersions(ConfigHelper.GetURL(), idCustomer, apiKey);
             if (daResponse.Success)
                 firmwareVersions = daResponse.Response.ToDictionary(item => item.FirmwareKey, GetFirmwareDescription);
             else
