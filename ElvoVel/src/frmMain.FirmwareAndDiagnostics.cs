@@ -780,7 +780,7 @@ namespace ElvoVel
                     txtOutput.Clear();
 
                     var bytes = new List<byte> { 0x46, 0x06 };
-                    var response = await cmdr.PerformCommand(bytes.ToArray(),
+                    await cmdr.PerformCommand(bytes.ToArray(),
                                                             C_READTIMEOUTMS,
                                                             string.Empty,
                                                             0x00);
@@ -796,9 +796,7 @@ namespace ElvoVel
         private async Task<DataResponse> readIgnitionStatus()
         {
             var cmdr = deviceCommander;
-            var response = new DataResponse() { IsSuccess = false };
-
-            response = await cmdr.PerformCommand(new byte[] { 0x41, 0x3 }, //A3 hex
+            var response = await cmdr.PerformCommand(new byte[] { 0x41, 0x3 }, //A3 hex
                                                  C_READTIMEOUTMS,
                                                  string.Empty,
                                                  193);
@@ -808,10 +806,8 @@ namespace ElvoVel
         private async Task<DataResponse> readVIN_Basic()
         {
             var cmdr = deviceCommander;
-            var response = new DataResponse() { IsSuccess = false };
-
             var bytes = new List<byte> { 0x42, 0x00 };
-            response = await cmdr.PerformCommand(bytes.ToArray(), //read VIN
+            var response = await cmdr.PerformCommand(bytes.ToArray(), //read VIN
                                                         10000,
                                                         string.Empty,
                                                         194);
@@ -821,10 +817,8 @@ namespace ElvoVel
         private async Task<DataResponse> readVIN_Full()
         {
             var cmdr = deviceCommander;
-            var response = new DataResponse() { IsSuccess = false };
-
             var bytes = new List<byte> { 0x42, 0x01 };
-            response = await cmdr.PerformCommand(bytes.ToArray(), //read VIN
+            var response = await cmdr.PerformCommand(bytes.ToArray(), //read VIN
                                                         15000, //needs more time as it depends if the vehicle replies to each of the 3 messages
                                                         string.Empty,
                                                         194);
@@ -834,10 +828,8 @@ namespace ElvoVel
         private async Task<DataResponse> AnalyzeObdPort()
         {
             var cmdr = deviceCommander;
-            var response = new DataResponse() { IsSuccess = false };
-
             var bytes = new List<byte> { 0x38 };
-            response = await cmdr.PerformCommand(bytes.ToArray(),
+            var response = await cmdr.PerformCommand(bytes.ToArray(),
                                                         10000,
                                                         string.Empty,
                                                         194);

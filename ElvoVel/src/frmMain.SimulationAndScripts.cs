@@ -486,7 +486,7 @@ namespace ElvoVel
 
             // Inform the device we are changing mode so it doesn't exit into OBD mode
             var commandChangingMode = new byte[] { iCrashDevice, iChangingMode };
-            var resultsDeviceResponseChangeMode = await deviceCommander.PerformCommand(commandChangingMode, 1000, "", 0, false);
+            await deviceCommander.PerformCommand(commandChangingMode, 1000, "", 0, false);
 
             // Ask for a parameter that doesn't exists to try to get a failure response
             var results = await deviceCommander.PerformCommand(new byte[] { 65, iGetParam }, 1000, "", 0xC1, false);
@@ -542,7 +542,7 @@ namespace ElvoVel
 
             // Inform device a reset is coming
             var commandReset = new byte[] { iPerformReset };
-            var resultsDeviceResponseToReset = await deviceCommander.PerformCommand(commandReset, C_READTIMEOUTMS, "", 0, false);
+            await deviceCommander.PerformCommand(commandReset, C_READTIMEOUTMS, "", 0, false);
 
             // Ask for a regular parameter to restore comms to normal
             var results = await deviceCommander.PerformCommand(new byte[] { 65, iGetParam }, 1000, "", iResponseSuccessful, false);
@@ -705,7 +705,7 @@ namespace ElvoVel
                 var vin = txtVin.Text;
 
                 // A null result matches no case, so the buttons stay as they are.
-                var resultStatus = (int?)await processResultsFromService(idCustomer, apiKey, vin, await readDeviceSerialNumber(), _scriptResponse);
+                var resultStatus = await processResultsFromService(idCustomer, apiKey, vin, await readDeviceSerialNumber(), _scriptResponse);
 
                 switch (resultStatus)
                 {
@@ -895,7 +895,7 @@ namespace ElvoVel
                             // length + 1 bytes later.
                             while (baseIndex < response.Data.Length)
                             {
-                                responseDataLength = Convert.ToByte(response.Data[baseIndex]);
+                                responseDataLength = response.Data[baseIndex];
                                 // Big-endian ECU id. For example, bytes 07 E8 00 00 give
                                 // 0x07E80000.
                                 var ecu = response.Data[baseIndex + 1] * 0x1000000 + response.Data[baseIndex + 2] * 0x10000 + response.Data[baseIndex + 3] * 0x100 + response.Data[baseIndex + 4];
@@ -1059,7 +1059,7 @@ namespace ElvoVel
             {
                 while (baseIndex < data.Length)
                 {
-                    responseDataLength = Convert.ToByte(data[baseIndex]);
+                    responseDataLength = data[baseIndex];
                     if ((data.Length) >= (baseIndex + 11))
                     {
                         var ecu = data[baseIndex + 1] * 0x1000000 + data[baseIndex + 2] * 0x10000 + data[baseIndex + 3] * 0x100 + data[baseIndex + 4];

@@ -530,9 +530,8 @@ namespace ElvoVel
 
                 if (!String.IsNullOrEmpty(authenticationKey))
                 {
-                    var key = authenticationKey;
                     var serialNumber = await readDeviceSerialNumber();
-                    await retrieveConfigFileFromService(key, serialNumber, isDemo);
+                    await retrieveConfigFileFromService(authenticationKey, serialNumber, isDemo);
                 }
             }
             catch (Exception ex)

@@ -119,16 +119,15 @@ namespace ElvoVel.Communications
 
                 txBuffer = new byte[length + 4];
 
-                int efSum = Convert.ToInt32(0xFF);
                 if (length < 256)
                 {
                     txBuffer[0] = 0x80;
-                    txBuffer[1] = Convert.ToByte(length & efSum);
+                    txBuffer[1] = Convert.ToByte(length & 0xFF);
                 }
                 else
                 {
-                    txBuffer[0] = Convert.ToByte(((length >> 8) & Convert.ToInt32(0x1F)) + 0xA0);
-                    txBuffer[1] = Convert.ToByte(length & efSum);
+                    txBuffer[0] = Convert.ToByte(((length >> 8) & 0x1F) + 0xA0);
+                    txBuffer[1] = Convert.ToByte(length & 0xFF);
                 }
 
                 for (int i = 0; i <= length - 1; i++)

@@ -34,7 +34,7 @@ namespace ElvoVel.Communications
                 var version = new Version(0, 0);
                 if (FirmwareVersion > 0)
                 {
-                    version = new Version(Convert.ToInt32(FirmwareBytes[0]), Convert.ToInt32(FirmwareBytes[1]));
+                    version = new Version(FirmwareBytes[0], FirmwareBytes[1]);
                 }
                 return version;
             }

@@ -222,7 +222,7 @@ namespace ElvoVel.Communications
                 // Tools other than ZENTAZO need a separate command 2, whose reply carries the
                 // version at bytes 15 and 16.
                 List<byte> cmdVciFirmwareArray = new List<byte>()
-                { (byte) 2 };
+                { 2 };
 
                 List<byte> rxFwBuf = await _Scan.DecCommand(cmdVciFirmwareArray, 1000);
                 int version = rxFwBuf[15] * 256 + rxFwBuf[16];
@@ -277,12 +277,12 @@ namespace ElvoVel.Communications
 
         private void setToolPartition(List<byte> pRxData, ToolInfo pToolinfo)
         {
-            pToolinfo.ActivePartition = System.Convert.ToInt32(pRxData[ADDR_VciActivePartition]);
+            pToolinfo.ActivePartition = pRxData[ADDR_VciActivePartition];
         }
 
         private void setSwapBit(List<byte> pRxData, ToolInfo pToolinfo)
         {
-            pToolinfo.PartitionBitValue = System.Convert.ToInt32(pRxData[ADDR_PartitionSwapBit]);
+            pToolinfo.PartitionBitValue = pRxData[ADDR_PartitionSwapBit];
         }
 
         private void setToolType(List<byte> pRxData, ToolInfo info)

@@ -61,8 +61,6 @@ namespace ElvoVel
 
     public static string ToFormattedString(this IEnumerable<byte> entries)
     {
-      // The result of this call is not used; only the space-separated decimal string is returned.
-      var str = CommandConversion.CommandToString(entries ?? Enumerable.Empty<byte>());
       var sb = new StringBuilder();
 
       if (entries != null)

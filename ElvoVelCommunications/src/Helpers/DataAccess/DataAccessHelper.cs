@@ -129,8 +129,7 @@ namespace ElvoVel.Communications.Helpers.DataAccess
         /// </summary>
         public static async Task<DataAccessResponse<T>> ProcessRequest<T>(string requestUri, RequestType type, object body = null) where T : class
         {
-            DataAccessResponse<T> response = await ProcessRequest<T>(new Uri(requestUri), type, body);
-            return response;
+            return await ProcessRequest<T>(new Uri(requestUri), type, body);
         }
 
     }
