@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using ElvoVel.Communications;
 using ElvoVel.Communications.DataRetrievers;
 using ElvoVel.Communications.DeviceCommands;
+using ElvoVel.Communications.DeviceCommands.Commands;
 using ElvoVel.Communications.Firmware;
 using ElvoVel.Communications.Helpers.DataAccess;
 using ElvoVel.Communications.DTOs;
@@ -568,15 +569,15 @@ namespace ElvoVel
                         //according to the API: Ignition Off = 1, Ignition On = 2, Ignition Undetermined = 4, Error 3
                         switch (response.Data[1])
                         {
-                            case 2:
+                            case ParamStatusConstants.True:
                                 txtOutput.AppendText("Ignition Status: ON\r\n");
                                 lblStatus_Ignition.Text = "ON";
                                 break;
-                            case 1:
+                            case ParamStatusConstants.False:
                                 txtOutput.AppendText("Ignition Status: OFF\r\n");
                                 lblStatus_Ignition.Text = "OFF";
                                 break;
-                            case 4:
+                            case ParamStatusConstants.Undetermined:
                                 txtOutput.AppendText("Ignition Status: Undetermined\r\n");
                                 lblStatus_Ignition.Text = "UNDETERMINED";
                                 break;
@@ -607,25 +608,25 @@ namespace ElvoVel
             {
                 // This is the same reply layout as the ignition read, but here 1 means in motion
                 // and 2 means stationary.
-                var response = await deviceCommander.PerformCommand(new byte[] { 0x41, 0x4 }, //A4 hex
+                var response = await deviceCommander.PerformCommand(new byte[] { DevicesCommandConstants.ReadPID, DevicesCommandConstants.ReadPID_Sub_CheckVehicleNotInMotion },
                                                                     C_READTIMEOUTMS,
                                                                     string.Empty,
-                                                                    193);
+                                                                    DevicesResponseCodeConstants.ReadPID_SuccessResponseCode);
                 RunOnUI(delegate ()
                 {
                     if (response.IsSuccess)
                     {
                         switch (response.Data[1])
                         {
-                            case 2:
+                            case ParamStatusConstants.True:
                                 txtOutput.AppendText("Vehicle Speed Status: Stationary\r\n");
                                 lblStatus_VehicleSpeed.Text = "STATIONARY";
                                 break;
-                            case 1:
+                            case ParamStatusConstants.False:
                                 txtOutput.AppendText("Vehicle Speed Status: In Motion\r\n");
                                 lblStatus_VehicleSpeed.Text = "IN MOTION";
                                 break;
-                            case 4:
+                            case ParamStatusConstants.Undetermined:
                                 txtOutput.AppendText("Vehicle Speed Status: Undetermined\r\n");
                                 lblStatus_VehicleSpeed.Text = "UNDETERMINED";
                                 break;
@@ -690,7 +691,7 @@ namespace ElvoVel
                     var cmdr = deviceCommander;
                     txtOutput.Clear();
 
-                    var bytes = new List<byte> { 0x40, 0x07 };
+                    var bytes = new List<byte> { DevicesCommandConstants.DownloadConfigFile, DevicesCommandConstants.DownloadConfigFile_Sub_ResetToDefault };
                     var response = await cmdr.PerformCommand(bytes.ToArray(),
                                                             C_READTIMEOUTMS,
                                                             string.Empty,
@@ -716,7 +717,7 @@ namespace ElvoVel
                 var cmdr = deviceCommander;
                 txtOutput.Clear();
 
-                var bytes = new List<byte> { 0x46, 0x04 };
+                var bytes = new List<byte> { DevicesCommandConstants.OBD2Commands, DevicesCommandConstants.OBD2Commands_Sub_ReadPresentDtcs };
                 var response = await cmdr.PerformCommand(bytes.ToArray(),
                                                         C_READTIMEOUTMS,
                                                         string.Empty,
@@ -725,7 +726,7 @@ namespace ElvoVel
                 {
                     // A DTC reply starts with 198, and byte 1 holds the number of two-byte codes
                     // that follow.
-                    if (response.Data[0] == 198 && response.Data[1] > 0)
+                    if (response.Data[0] == DevicesResponseCodeConstants.OBD2Commands_SuccessResponseCode && response.Data[1] > 0)
                     {
                         log("DTCs found:" + Environment.NewLine, false);
                         log(ConvertArrayToDtc(response.Data[1], response.Data, 2), false);
@@ -747,14 +748,14 @@ namespace ElvoVel
                 var cmdr = deviceCommander;
                 txtOutput.Clear();
 
-                var bytes = new List<byte> { 0x46, 0x05 };
+                var bytes = new List<byte> { DevicesCommandConstants.OBD2Commands, DevicesCommandConstants.OBD2Commands_Sub_ReadPendingDtcs };
                 var response = await cmdr.PerformCommand(bytes.ToArray(),
                                                         C_READTIMEOUTMS,
                                                         string.Empty,
                                                         0x00);
                 if (response.IsSuccess)
                 {
-                    if (response.Data[0] == 198 && response.Data[1] > 0)
+                    if (response.Data[0] == DevicesResponseCodeConstants.OBD2Commands_SuccessResponseCode && response.Data[1] > 0)
                     {
                         log("DTCs found:" + Environment.NewLine, false);
                         log(ConvertArrayToDtc(response.Data[1], response.Data, 2), false);
@@ -779,7 +780,7 @@ namespace ElvoVel
                     var cmdr = deviceCommander;
                     txtOutput.Clear();
 
-                    var bytes = new List<byte> { 0x46, 0x06 };
+                    var bytes = new List<byte> { DevicesCommandConstants.OBD2Commands, DevicesCommandConstants.OBD2Commands_Sub_EraseDtcs };
                     await cmdr.PerformCommand(bytes.ToArray(),
                                                             C_READTIMEOUTMS,
                                                             string.Empty,
@@ -796,39 +797,39 @@ namespace ElvoVel
         private async Task<DataResponse> readIgnitionStatus()
         {
             var cmdr = deviceCommander;
-            var response = await cmdr.PerformCommand(new byte[] { 0x41, 0x3 }, //A3 hex
+            var response = await cmdr.PerformCommand(new byte[] { DevicesCommandConstants.ReadPID, DevicesCommandConstants.ReadPID_Sub_CheckIgnitionStatus },
                                                  C_READTIMEOUTMS,
                                                  string.Empty,
-                                                 193);
+                                                 DevicesResponseCodeConstants.ReadPID_SuccessResponseCode);
             return response;
         }
 
         private async Task<DataResponse> readVIN_Basic()
         {
             var cmdr = deviceCommander;
-            var bytes = new List<byte> { 0x42, 0x00 };
+            var bytes = new List<byte> { DevicesCommandConstants.ReadVIN, DevicesCommandConstants.ReadVIN_BasicScan };
             var response = await cmdr.PerformCommand(bytes.ToArray(), //read VIN
                                                         10000,
                                                         string.Empty,
-                                                        194);
+                                                        DevicesResponseCodeConstants.ReadVIN_SuccessResponseCode);
             return response;
         }
 
         private async Task<DataResponse> readVIN_Full()
         {
             var cmdr = deviceCommander;
-            var bytes = new List<byte> { 0x42, 0x01 };
+            var bytes = new List<byte> { DevicesCommandConstants.ReadVIN, DevicesCommandConstants.ReadVIN_FullScan };
             var response = await cmdr.PerformCommand(bytes.ToArray(), //read VIN
                                                         15000, //needs more time as it depends if the vehicle replies to each of the 3 messages
                                                         string.Empty,
-                                                        194);
+                                                        DevicesResponseCodeConstants.ReadVIN_SuccessResponseCode);
             return response;
         }
 
         private async Task<DataResponse> AnalyzeObdPort()
         {
             var cmdr = deviceCommander;
-            var bytes = new List<byte> { 0x38 };
+            var bytes = new List<byte> { DevicesCommandConstants.ObdPortAnalysis };
             var response = await cmdr.PerformCommand(bytes.ToArray(),
                                                         10000,
                                                         string.Empty,
@@ -930,7 +931,7 @@ namespace ElvoVel
 
                 // The command layout is the opcode 0x43 followed by the wake mask and then the
                 // precondition mask.
-                var bytes = new List<byte> { 0x43, wakeUpEvents, preconditionEvents };
+                var bytes = new List<byte> { DevicesCommandConstants.GoToSleep, wakeUpEvents, preconditionEvents };
                 var response = await cmdr.PerformCommand(bytes.ToArray(),
                                                     C_READTIMEOUTMS,
                                                     string.Empty,
@@ -954,7 +955,7 @@ namespace ElvoVel
                 var cmdr = deviceCommander;
                 txtOutput.Clear();
 
-                var bytes = new List<byte> { 0x18 };
+                var bytes = new List<byte> { DevicesCommandConstants.ReadDeviceInformation };
                 await cmdr.PerformCommand(bytes.ToArray(),
                                                         C_READTIMEOUTMS,
                                                         string.Empty,
@@ -973,14 +974,14 @@ namespace ElvoVel
                 var cmdr = deviceCommander;
                 txtOutput.Clear();
 
-                var bytes = new List<byte> { 0x46, 0x07 };
+                var bytes = new List<byte> { DevicesCommandConstants.OBD2Commands, DevicesCommandConstants.OBD2Commands_Sub_ReadHistoricDtcs };
                 var response = await cmdr.PerformCommand(bytes.ToArray(),
                                                         C_READTIMEOUTMS,
                                                         string.Empty,
                                                         0x00);
                 if (response.IsSuccess)
                 {
-                    if (response.Data[0] == 198 && response.Data[1] > 0)
+                    if (response.Data[0] == DevicesResponseCodeConstants.OBD2Commands_SuccessResponseCode && response.Data[1] > 0)
                     {
                         log("DTCs found:" + Environment.NewLine, false);
                         log(ConvertArrayToDtc(response.Data[1], response.Data, 2), false);

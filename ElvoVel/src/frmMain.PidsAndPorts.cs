@@ -78,8 +78,8 @@ namespace ElvoVel
             // that column cannot be parsed, 150 ms is used. Example: with two rows whose timeouts
             // are 200 and unreadable, the total is C_READTIMEOUTMS + 350.
             totalTimeout = C_READTIMEOUTMS;
-            cmd.Add(0x41);
-            cmd.Add(0x02);
+            cmd.Add(DevicesCommandConstants.ReadPID);
+            cmd.Add(DevicesCommandConstants.ReadPID_Sub_GetValues);
             // The count is a single byte, so it only describes up to 255 checked parameters.
             cmd.Add((byte)lvPidReadings.CheckedItems.Count);
 
@@ -87,10 +87,10 @@ namespace ElvoVel
             foreach (ListViewItem lvi in lvPidReadings.CheckedItems)
             {
                 // Column 0 holds the parameter id, and it must parse as an integer or this throws.
-                cmd.AddRange(ByteConversions.ToBytes(Convert.ToInt32(lvi.SubItems[0].Text), true));
+                cmd.AddRange(ByteConversions.ToBytes(Convert.ToInt32(lvi.SubItems[C_COLUMN_PID].Text), true));
                 try
                 {
-                    totalTimeout += Convert.ToInt32(lvi.SubItems[8].Text);
+                    totalTimeout += Convert.ToInt32(lvi.SubItems[C_COLUMN_TIMEOUT].Text);
                 }
                 catch
                 {
@@ -135,7 +135,7 @@ namespace ElvoVel
             // Both the key and a successful device reply are needed before anything is uploaded.
             var authenticationKey = await retrieveBase64EncodedAuthenticationKeyFromZENTAZO();
 
-            var cmd = new List<byte> { 0x40, 0x09 }; // 0100 0000 0000 1001
+            var cmd = new List<byte> { DevicesCommandConstants.DownloadConfigFile, DevicesCommandConstants.DownloadConfigFile_Sub_VerifyConfigFile };
 
             var replyFeedback = await deviceCommander.PerformCommand(cmd.ToArray(), C_READTIMEOUTMS, getConnectionString(), 0xC1); 
 
@@ -147,7 +147,7 @@ namespace ElvoVel
         {
             // The reply is not checked for success before entering the try. Only failures in the
             // parsing and follow-up steps below are handled locally.
-            var response = await deviceCommander.PerformCommand(cmd.ToArray(), rwTimeoutMs, connectionString, 0xC1);
+            var response = await deviceCommander.PerformCommand(cmd.ToArray(), rwTimeoutMs, connectionString, DevicesResponseCodeConstants.ReadPID_SuccessResponseCode);
 
             try
             {
@@ -211,7 +211,7 @@ namespace ElvoVel
         async private Task readRemainingTime(string connectionString)
         {
             // Bytes 0x40 0x08 request the remaining configuration file time.
-            var result = await deviceCommander.SendTxCommand(new byte[] {0x40, 0x08}, 
+            var result = await deviceCommander.SendTxCommand(new byte[] { DevicesCommandConstants.DownloadConfigFile, DevicesCommandConstants.DownloadConfigFile_CheckRemainingTime }, 
                 connectionString, null, C_READTIMEOUTMS, true, 0xC1);
             if (result.Value.Data.Length > 2)
             {
@@ -249,7 +249,7 @@ namespace ElvoVel
                 // throws.
                 if (!string.IsNullOrEmpty(unitId) & convertKmToMiles)
                 {
-                    if (int.Parse(unitId) == 398)
+                    if (int.Parse(unitId) == UnitConstants.DISTANCE_KM)
                     {
                         // Rounded to whole units. Example: 100 km scaled becomes 100 / 1.609344 =
                         // 62.14, shown as 62 mi. Unit 402 is handled the same way and labelled
@@ -257,7 +257,7 @@ namespace ElvoVel
                         val = Math.Round(val / 1.609344);
                         convertedValue = $"{val} mi";
                     }
-                    else if (int.Parse(unitId) == 402)
+                    else if (int.Parse(unitId) == UnitConstants.SPEED_KMH)
                     {
                         val = Math.Round(val / 1.609344);
                         convertedValue = $"{val} mph";

@@ -9,6 +9,7 @@ using ElvoVel.Properties;
 using System.Threading.Tasks;
 using ElvoVel.Communications.DTOs;
 using ElvoVel.Communications.DeviceCommands;
+using ElvoVel.Communications.DeviceCommands.Commands;
 
 namespace ElvoVel
 {
@@ -158,7 +159,7 @@ namespace ElvoVel
                     {
                         // 0xC6 is the diagnostic reply code, and byte 1 is taken as the count of
                         // codes found.
-                        if (response.Data[0] == 0xC6 && response.Data[1] > 0)
+                        if (response.Data[0] == DevicesResponseCodeConstants.OBD2Commands_SuccessResponseCode && response.Data[1] > 0)
                             simpleLog($"RX - Read DTCs: DTCs found");
                         else
                             simpleLog($"RX - Read DTCs: No DTCs available");
@@ -175,7 +176,7 @@ namespace ElvoVel
                                 0x42,   // Fn = Diag, Read VIN Basic
                                 0x00    // No data
                              };
-                    response = await deviceCommander.PerformCommand(commandBytes.ToArray(), 10000, connectionString, 0xC2, false);
+                    response = await deviceCommander.PerformCommand(commandBytes.ToArray(), 10000, connectionString, DevicesResponseCodeConstants.ReadVIN_SuccessResponseCode, false);
                     if(response.IsSuccess)
                     {
                         // The first byte is the reply code, and the rest is the VIN in ASCII.
@@ -193,7 +194,7 @@ namespace ElvoVel
                                 0x41,   // Fn = Data Hub
                                 0x1     // Code for Get Parameters
                              };
-                    byte responseCode = 0xC1;
+                    byte responseCode = DevicesResponseCodeConstants.ReadPID_SuccessResponseCode;
                     response = await deviceCommander.PerformCommand(commandBytes.ToArray(), C_READTIMEOUTMS, connectionString, responseCode, false);
                     var parameterIndexValuePairs = new List<Tuple<int, int>>();
                     if (response.IsSuccess)
@@ -489,7 +490,7 @@ namespace ElvoVel
             await deviceCommander.PerformCommand(commandChangingMode, 1000, "", 0, false);
 
             // Ask for a parameter that doesn't exists to try to get a failure response
-            var results = await deviceCommander.PerformCommand(new byte[] { 65, iGetParam }, 1000, "", 0xC1, false);
+            var results = await deviceCommander.PerformCommand(new byte[] { DevicesCommandConstants.ReadPID, iGetParam }, 1000, "", DevicesResponseCodeConstants.ReadPID_SuccessResponseCode, false);
 
             var data = results.Data;
             // Index 2 is read without checking the reply length or success.
@@ -545,7 +546,7 @@ namespace ElvoVel
             await deviceCommander.PerformCommand(commandReset, C_READTIMEOUTMS, "", 0, false);
 
             // Ask for a regular parameter to restore comms to normal
-            var results = await deviceCommander.PerformCommand(new byte[] { 65, iGetParam }, 1000, "", iResponseSuccessful, false);
+            var results = await deviceCommander.PerformCommand(new byte[] { DevicesCommandConstants.ReadPID, iGetParam }, 1000, "", iResponseSuccessful, false);
 
             return results.IsSuccess;
         }
@@ -642,7 +643,7 @@ namespace ElvoVel
 
                 // The downloaded script bytes are sent after a 2-byte run-script header. The
                 // 30-second timeout allows for a long script.
-                var commandScript = new List<byte> { 0x4B, 0x01 };
+                var commandScript = new List<byte> { DevicesCommandConstants.ExecuteScript, DevicesCommandConstants.ExecuteScript_Sub };
                 commandScript.AddRange(_script);
 
                 var resultsRunScript = await deviceCommander.PerformCommand(commandScript.ToArray(), 30000, "", 0, false);
@@ -887,7 +888,7 @@ namespace ElvoVel
                     if (response.IsSuccess)
                     {
                         // Do regular data stuff
-                        if (response.Data[0] == 0xC6 && response.Data[1] >= 5)   // response length has to be 5 or more. Minimum returned data must contain a PID, an ECU and a value
+                        if (response.Data[0] == DevicesResponseCodeConstants.OBD2Commands_SuccessResponseCode && response.Data[1] >= 5)   // response length has to be 5 or more. Minimum returned data must contain a PID, an ECU and a value
                         {
                             int responseDataLength;
                             // Walks the ECU blocks. Each block is a length byte, then a 4-byte
@@ -1055,7 +1056,7 @@ namespace ElvoVel
 
             // A block needs a length byte, 4 ECU bytes, 2 more bytes and 4 bitmap bytes. A count
             // below 10 is therefore treated as "no supported PIDs" for this base PID.
-            if (data[0] == 0xC6 && data[1] >= 10)
+            if (data[0] == DevicesResponseCodeConstants.OBD2Commands_SuccessResponseCode && data[1] >= 10)
             {
                 while (baseIndex < data.Length)
                 {

@@ -89,7 +89,7 @@ namespace ElvoVel
                 DisableControls(this);
                 // Sends the two command bytes with a 2000 ms timeout; the remaining arguments are
                 // passed to PerformCommand as given.
-                DataResponse response = await deviceCommander.PerformCommand(new byte[] { 64, 11 }, 2000, "", 193, false);
+                DataResponse response = await deviceCommander.PerformCommand(new byte[] { Commands.DevicesCommandConstants.DownloadConfigFile, Commands.DevicesCommandConstants.DownloadConfigFile_Sub_ActivateNfxMode }, 2000, "", 193, false);
                 if (response.IsSuccess)
                 {
                     log("NFX mode Active!");

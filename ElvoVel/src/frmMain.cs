@@ -2,6 +2,7 @@ using ElvoVel.Bluetooth;
 using ElvoVel.Bluetooth.BLE;
 using ElvoVel.Communications;
 using ElvoVel.Communications.DeviceCommands;
+using ElvoVel.Communications.DeviceCommands.Commands;
 using ElvoVel.Communications.DTOs;
 using ElvoVel.Communications.Exceptions;
 using ElvoVel.Helpers;
@@ -493,7 +494,7 @@ namespace ElvoVel
         {
             // Command 0x4D with sub-command 1, then the segment size and spacing in ms.
             // resetBleSegmentSpacing sends 0 for both.
-            var setBleSegmentSpacingCommands = new List<byte> { 0x4D, 1, segmentSize, segmentSpacingMilliseconds };
+            var setBleSegmentSpacingCommands = new List<byte> { DevicesCommandConstants.SegmentSpacing, DevicesCommandConstants.SegmentSpacing_Sub, segmentSize, segmentSpacingMilliseconds };
             var result = await deviceCommander.PerformCommand(setBleSegmentSpacingCommands.ToArray(), C_READTIMEOUTMS, "", 0x00);
 
             return result.IsSuccess;
@@ -562,7 +563,7 @@ namespace ElvoVel
             if (vehicleConfigValues.Any())
             {
                 commands.AddRange(vehicleConfigValues);
-                var result = await deviceCommander.PerformCommand(commands.ToArray(), 5000, "", 0xC5);
+                var result = await deviceCommander.PerformCommand(commands.ToArray(), 5000, "", DevicesResponseCodeConstants.RetrieveAuthKey_SuccessResponseCode);
 
                 if (result.IsSuccess && result.Data != null && result.Data.Length > 0)
                 {
@@ -695,7 +696,7 @@ namespace ElvoVel
 
                 // Status 2 is the only case where the service returns a follow-up script to run.
                 // Any other status clears _script.
-                if (response.Status == 2)
+                if (response.Status == (int)ENScript.Results.FailedIntrusive)
                 {
                     _script = response.Script;
                 }
@@ -730,7 +731,7 @@ namespace ElvoVel
 
                     // The header must be sent before the body. The body is still sent even if the
                     // header fails; only the log records that failure.
-                    var commandsHeader = new List<byte> { 0x40, 0x01 };
+                    var commandsHeader = new List<byte> { DevicesCommandConstants.DownloadConfigFile, DevicesCommandConstants.DownloadConfigFile_Sub_DownloadHeaderData };
                     commandsHeader.AddRange(_configData.HeaderConfig);
 
                     if ( (await deviceCommander.PerformCommand(commandsHeader.ToArray(), C_READTIMEOUTMS, "", 0x00)).IsSuccess)
@@ -738,7 +739,7 @@ namespace ElvoVel
                     else
                         log("Failed to transfer Config Header" + Environment.NewLine + Environment.NewLine);
 
-                    var commandsBody = new List<byte> { 0x40, 0x02 };
+                    var commandsBody = new List<byte> { DevicesCommandConstants.DownloadConfigFile, DevicesCommandConstants.DownloadConfigFile_Sub_DownloadBodyData };
                     commandsBody.AddRange(_configData.BodyConfig);
 
                     if ( (await deviceCommander.PerformCommand(commandsBody.ToArray(), 5000, "", 0x00)).IsSuccess)
@@ -790,7 +791,7 @@ namespace ElvoVel
                     txtOutput.Clear();
                 }
 
-                var result = await deviceCommander.PerformCommand(new byte[] { 0x41, 0x01 }, C_READTIMEOUTMS, "", 0xC1);
+                var result = await deviceCommander.PerformCommand(new byte[] { DevicesCommandConstants.ReadPID, DevicesCommandConstants.ReadPID_Sub_GetAvailable }, C_READTIMEOUTMS, "", DevicesResponseCodeConstants.ReadPID_SuccessResponseCode);
                 if (result.IsSuccess)
                 {
                     // The list view's own items, so Clear and Add act directly on lvPidReadings.
@@ -817,11 +818,11 @@ namespace ElvoVel
                         {
                             // 0x7F is passed as the error code for every row, and createRow shows
                             // it through ConfigHelper.ErrorCodesEnum.
-                            lvItems.Add(createRow(id, $"(CUSTOMER SPECIFIC ID)", "-", "-", 0, "-", "-", 0x7F));
+                            lvItems.Add(createRow(id, $"(CUSTOMER SPECIFIC ID)", "-", "-", 0, "-", "-", (int)ConfigHelper.ErrorCodesEnum.NOT_EVALUATED));
                         }
                         else
                         {
-                            lvItems.Add(createRow(id, description.description, description.unitReference, description.unitId, description.scalingFactor, description.scalingInfo.ToString(), maxTimeout.ToString(), 0x7F));
+                            lvItems.Add(createRow(id, description.description, description.unitReference, description.unitId, description.scalingFactor, description.scalingInfo.ToString(), maxTimeout.ToString(), (int)ConfigHelper.ErrorCodesEnum.NOT_EVALUATED));
                         }
 
                         // The row just added is always the last item, so checking Items[Count - 1]

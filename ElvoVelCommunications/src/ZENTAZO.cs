@@ -4,6 +4,7 @@ using System.Linq;
 using System;
 using System.Threading.Tasks;
 
+using ElvoVel.Communications.DeviceCommands.Commands;
 using ElvoVel.Communications.Exceptions;
 
 namespace ElvoVel.Communications
@@ -45,7 +46,7 @@ namespace ElvoVel.Communications
                 Task.Delay(3500).Wait();
             }
         }
-        readonly static List<byte> _cmdToolInfo = new List<byte> { (byte)24 };
+        readonly static List<byte> _cmdToolInfo = new List<byte> { DevicesCommandConstants.ReadDeviceInformation };
         private ToolInfo _ToolInfo = null;
 
         public async Task<ToolInfo> GetToolInfo(string connectionString, bool updateToolInfo = true)
@@ -192,7 +193,7 @@ namespace ElvoVel.Communications
 
         private void setFirmwareStatus(List<byte> pRxData, ToolInfo info)
         {
-            if (pRxData[2] == 0)
+            if (pRxData[ADDR_FirmwareStatus] == 0)
             {
                 info.FirmwareStatus = ToolInfo.FirmwareStatusType.OK;
             }
