@@ -410,17 +410,17 @@ namespace ElvoVel
                 // attempt.
                 btnConnect.Enabled = false;
 
-                var connect = await _scan.GetToolInfo(getConnectionString());
-                log("Serial Number: " + connect.SerialNumber + Environment.NewLine);
-                log($"Firmware Version: {connect.FirmwareVersionFormatted}");
-                log($"Firmware Status: {connect.FirmwareStatus}");
-                log($"Tool Type: {connect.ToolType}");
-                log("Tool Name: " + connect.ToolName);
-                log($"Active Partition: {connect.ActivePartition}");
-                log($"Partition Bit Value: {connect.PartitionBitValue}");
+                var toolInfo = await _scan.GetToolInfo(getConnectionString());
+                log("Serial Number: " + toolInfo.SerialNumber + Environment.NewLine);
+                log($"Firmware Version: {toolInfo.FirmwareVersionFormatted}");
+                log($"Firmware Status: {toolInfo.FirmwareStatus}");
+                log($"Tool Type: {toolInfo.ToolType}");
+                log("Tool Name: " + toolInfo.ToolName);
+                log($"Active Partition: {toolInfo.ActivePartition}");
+                log($"Partition Bit Value: {toolInfo.PartitionBitValue}");
 
-                txtSerialNumber.Text = connect.SerialNumber;
-                lblDeviceFirmware.Text = "FW Version: " + connect.FirmwareVersionFormatted.ToString();
+                txtSerialNumber.Text = toolInfo.SerialNumber;
+                lblDeviceFirmware.Text = "FW Version: " + toolInfo.FirmwareVersionFormatted.ToString();
 
                 if (currentDeviceConnectionType == ComBleDevice.DeviceType.Ble)
                 {
@@ -437,7 +437,7 @@ namespace ElvoVel
                 {
                     // Versions are compared as ordinal strings against the last dictionary key, so
                     // the last key is taken as the newest version.
-                    if (_FirmwareVersions.Last().Key.CompareTo(connect.FirmwareVersionString) > 0)
+                    if (_FirmwareVersions.Last().Key.CompareTo(toolInfo.FirmwareVersionString) > 0)
                     {
                         Msg.ShowWarningMessage("The evaluation board you connected to, is not using the latest firmware version available.\n\nWe recomend that you update it before you continue using this software.");
                         if (Msg.AskYesNoQuestion("Do you want to update it now?") == DialogResult.Yes)

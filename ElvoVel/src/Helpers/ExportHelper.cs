@@ -73,14 +73,14 @@ namespace ElvoVel.Helpers
                 // After writing the data rows
                 sheetData.AppendChild(new Row());
 
-                Row blank = new Row();
+                Row vinRow = new Row();
                 Cell cellVinLabel = new Cell();
                 cellVinLabel.DataType = CellValues.String;
                 // Null or empty vin is written as "NONE"; when the argument is omitted the default
                 // "NO_VIN" is written.
                 cellVinLabel.CellValue = new CellValue($"VIN: { (!string.IsNullOrEmpty(vin) ? vin : "NONE")}");
-                blank.AppendChild(cellVinLabel);
-                sheetData.AppendChild(blank);
+                vinRow.AppendChild(cellVinLabel);
+                sheetData.AppendChild(vinRow);
 
 
 

@@ -204,7 +204,7 @@ namespace ElvoVel.Communications
         //
         //   T:System.TimeoutException:
         //     No bytes were read.
-        public int Read(byte[] buffer, int v, int length) => _comPort.Read(buffer, v, length);
+        public int Read(byte[] buffer, int offset, int length) => _comPort.Read(buffer, offset, length);
         //
         // Summary:
         //     Opens a new serial port connection.

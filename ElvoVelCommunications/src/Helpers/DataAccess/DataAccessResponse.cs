@@ -88,8 +88,8 @@ namespace ElvoVel.Communications.Helpers.DataAccess
                 }
                 else
                 {
-                    string reponseContentStr = httpResponse.Content.ReadAsStringAsync().Result;
-                    Response = JsonConvert.DeserializeObject<T>(reponseContentStr);
+                    string responseContentStr = httpResponse.Content.ReadAsStringAsync().Result;
+                    Response = JsonConvert.DeserializeObject<T>(responseContentStr);
                 }
             }
         }
