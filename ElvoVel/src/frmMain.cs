@@ -16,7 +16,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Windows.Devices.Enumeration;
-using Commands = ElvoVel.Communications.DeviceCommands.Commands;
 
 namespace ElvoVel
 {
@@ -554,7 +553,7 @@ namespace ElvoVel
             btnTransferFile.Enabled = false;
 
             var commands = new List<byte>();
-            commands.Add(Convert.ToByte(Commands.NC1701Commands.RetrieveConfigFileAuthenticationKey));
+            commands.Add(Convert.ToByte(NC1701Commands.RetrieveConfigFileAuthenticationKey));
 
             var vehicleConfigValues = await getVehicleConfigValues();
             var authenticationKey = "";
